@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace Resto.Front.Api.DalneNix
+{
+    /// <summary>
+    /// Carries only the Response flag and error text from DefaultResponse.
+    /// </summary>
+    public class ApiTransactionPostResponse : DefaultResponse<string>
+    {
+    }
+}

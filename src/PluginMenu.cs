@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using Resto.Front.Api.DalneNix.Resources;
+
+namespace Resto.Front.Api.DalneNix
+{
+    internal class PluginMenu
+    {
+        public int Id { get; }
+        public string Name { get; }
+
+        public PluginMenu(int id, string name)
+        {
+            Id = id;
+            Name = name;
+        }
+
+        /// <summary>
+        /// Builds a new list on each access; the ids 10001 and 10002 tell the two order screen menu
+        /// entries apart.
+        /// </summary>
+        public static List<PluginMenu> PluginOrderScreenMenu => new List<PluginMenu>
+        {
+            new PluginMenu(10001, Language.PluginMenu_GuestCheckIn),
+            new PluginMenu(10002, Language.PluginMenu_VouchersAction)
+        };
+    }
+}
