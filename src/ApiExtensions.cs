@@ -180,7 +180,7 @@ namespace Resto.Front.Api.DalneNix
             }
         }
         // валидация email
-        public static bool IsValidEmail(string emailaddress)
+        public static bool IsValidEmail(this string emailaddress)
         {
             try
             {

@@ -40,11 +40,7 @@ namespace Resto.Front.Api.DalneNix
 
         public static EnumPaymentMethods DefaultPaymentMethod => Settings.Default.PaymentTypesDefault.ToEnum(EnumPaymentMethods.Other);
 
-        /// <summary>
-        /// Reads the same PaymentTypesDefault setting as DefaultPaymentMethod, converted to the
-        /// order type enum.
-        /// </summary>
-        public static EnumOrderTypes DefaultOrderTypes => Settings.Default.PaymentTypesDefault.ToEnum(EnumOrderTypes.InStore);
+        public static EnumOrderTypes DefaultOrderTypes => Settings.Default.OrderTypesDefault.ToEnum(EnumOrderTypes.InStore);
 
         private static List<Types<TEnum>> FillTypes<TEnum>(StringCollection collection, TEnum defaultId)
         {

@@ -25,3 +25,15 @@ namespace Resto.Front.Api.DalneNix
         };
     }
 }
+
+namespace Resto.Front.Api.DalneNix
+{
+    /// <summary>
+    /// Ids of the order screen menu entries in PluginMenu.PluginOrderScreenMenu.
+    /// </summary>
+    internal static class PluginMenuId
+    {
+        public const int LoyaltyPrograms = 10001;
+        public const int VouchersPrograms = 10002;
+    }
+}

@@ -79,12 +79,12 @@ namespace Resto.Front.Api.DalneNix
                     infoMessages.Add("TallavanPayment payment type not configured");
                 }
 
-                if (PaymentProcessors.TallavanPaymentProcessor.PaymentType == null)
+                if (PaymentProcessors.TallavanDiscountProcessor.PaymentType == null)
                 {
                     infoMessages.Add("TallavanDiscount payment type not configured");
                 }
 
-                if (PaymentProcessors.TallavanPaymentProcessor.PaymentType == null)
+                if (PaymentProcessors.TallavanGiftCardProcessor.PaymentType == null)
                 {
                     infoMessages.Add("Tallavan GiftCard payment type not configured");
                 }
@@ -120,7 +120,7 @@ namespace Resto.Front.Api.DalneNix
                 //PaymentProcessors.TallavanDiscountProcessor
                 subscriptions.Add(PluginContext.Operations.RegisterPaymentSystem(_tallavanDiscountProcessor, false));
                 subscriptions.Add(_tallavanDiscountProcessor);
-                PluginContext.Log.Info("Discount processor '" + PaymentProcessors.TallavanPaymentProcessor.name +
+                PluginContext.Log.Info("Discount processor '" + PaymentProcessors.TallavanDiscountProcessor.name +
                                        "': has registered.");
                 //PaymentProcessors.TallavanGiftCardProcessor
                 subscriptions.Add(PluginContext.Operations.RegisterPaymentSystem(_tallavanGiftCardProcessor, false));

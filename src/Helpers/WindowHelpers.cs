@@ -6,14 +6,10 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Media;
 using System.Windows.Markup;
-using Resto.Front.Api.DalneNix.Commands;
 using Resto.Front.Api.DalneNix.Resources;
 using System.Reactive.Linq;
-using Resto.Front.Api.DalneNix.Pay;
 using System.Windows.Media.Imaging;
 using Resto.Front.Api.DalneNix.Sql;
-using Resto.Front.Api.DalneNix.Models;
-using Resto.Front.Api.DalneNix.ApiRecognizeBarCode;
 
 namespace Resto.Front.Api.DalneNix.Helpers
 {

@@ -66,8 +66,8 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
             foreach (var voucherItem in vouchersList)
             {
                 viewManager.ChangeProgressBarMessage("Return voucher " + voucherItem.Voucher);
-                // Returns go through BasketConfirmRedeemBenefit, the same call Pay uses to redeem.
-                var responseObj = uploader.BasketConfirmRedeemBenefit(voucherItem.RedemptionID);
+                // Returns revert the redemption that Pay confirmed.
+                var responseObj = uploader.RevertBasketBenefitRedemption(voucherItem.RedemptionID);
                 if (responseObj != null && responseObj.Response)
                 {
                     // A voucher is removed from storage only after the service confirms, so a

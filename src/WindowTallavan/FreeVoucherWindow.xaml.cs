@@ -86,7 +86,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 // looks short. A limit of zero or less disables the check.
                 if (getAllVouchers != null && getAllVouchers.Count() >= Settings.Default.VouchersLimit)
                 {
-                    new ConfirmWindow(EnumConfirmWindowDialog.Ok) { Message = String.Format(Language.BtnAdd_OnClick_NoMoreVouchersInOneOrder, Settings.Default.VouchersLimit), Header = Language.BtnAdd_OnClick_Error }.ShowDialog();
+                    new ConfirmWindow(EnumConfirmWindowDialog.Ok) { Message = String.Format(global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_NoMoreVouchersInOneOrder, Settings.Default.VouchersLimit), Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error }.ShowDialog();
                     return;
                 }
             }
@@ -94,7 +94,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             var resultVoucher = string.Empty;
             HandleInput(() =>
             {
-                resultVoucher = vm.ShowKeyboard(Language.lblVoucher_MouseLeftButtonDown_EnterVoucherNumber, string.Empty, false, 30, false, false);
+                resultVoucher = vm.ShowKeyboard(global::Resto.Front.Api.DalneNix.Resources.Language.lblVoucher_MouseLeftButtonDown_EnterVoucherNumber, string.Empty, false, 30, false, false);
             });
             // An empty or cancelled keyboard entry leaves resultVoucher empty and ends the click
             // without any service call or recalculation.
@@ -106,8 +106,8 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 var errorResponse =
                     new ConfirmWindow(EnumConfirmWindowDialog.Ok)
                     {
-                        Header = Language.BtnAdd_OnClick_Error,
-                        Message = String.Join(", ", Language.BtnAdd_OnClick_VoucherAlreadyRegistred)
+                        Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
+                        Message = String.Join(", ", global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherAlreadyRegistred)
                     };
                 errorResponse.ShowDialog();
                 return;
@@ -149,8 +149,8 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                             var errorResponse =
                                 new ConfirmWindow(EnumConfirmWindowDialog.Ok, result) 
                                 { 
-                                    Header = Language.BtnAdd_OnClick_Error,
-                                    Message = String.Join(", ", (response?.Error ?? new List<string>() { Language.BtnAdd_OnClick_UnknownError })) 
+                                    Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
+                                    Message = String.Join(", ", (response?.Error ?? new List<string>() { global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_UnknownError })) 
                                 };
                             errorResponse.ShowDialog();
                         }
@@ -158,7 +158,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 }
                 else
                 {
-                    new ConfirmWindow(EnumConfirmWindowDialog.Ok, result) { Header = Language.BtnAdd_OnClick_Error, Message = Language.BtnAdd_OnClick_CanAddingJustFreeVouchers }.ShowDialog();
+                    new ConfirmWindow(EnumConfirmWindowDialog.Ok, result) { Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error, Message = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_CanAddingJustFreeVouchers }.ShowDialog();
                 }
             }
             else
@@ -167,9 +167,9 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 if (result?.Redemptionerrors?.Any() ?? false) errMessage += String.Join(", ", result.Redemptionerrors);
                 // The not-found text is used only when the result carries neither errors nor
                 // redemption errors, including a null result.
-                if (result?.Error == null && (!result?.Redemptionerrors?.Any() ?? false)) errMessage += Language.BtnAdd_OnClick_VoucherNotFound;
+                if (result?.Error == null && (!result?.Redemptionerrors?.Any() ?? false)) errMessage += global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherNotFound;
                 if (result?.Error != null) errMessage += String.Join(", ", result.Error);
-                new ConfirmWindow(EnumConfirmWindowDialog.Ok, result) { Header = Language.BtnAdd_OnClick_Error, Message = errMessage }.ShowDialog();
+                new ConfirmWindow(EnumConfirmWindowDialog.Ok, result) { Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error, Message = errMessage }.ShowDialog();
             }
             // Recalculation runs after every path that reaches here, including failures, so the
             // order discount always reflects what storage holds.
@@ -179,7 +179,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
         //добавление ваучера в список
         private void AddToStackPanel(ApiVoucherGetResponse result, decimal? sum = null, string redemptionId = null) 
         {
-            var voucher = WindowHelpers.CreateVoucherButton(uploader, result.Voucher.SmallImage, result.Voucher.VoucherCode, result.Voucher?.ExpiryDate?.ToString("dd-MM-yyyy HH:mm:ss") ?? Language.AddToStackPanel_WoLimit, sum);
+            var voucher = WindowHelpers.CreateVoucherButton(uploader, result.Voucher.SmallImage, result.Voucher.VoucherCode, result.Voucher?.ExpiryDate?.ToString("dd-MM-yyyy HH:mm:ss") ?? global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_WoLimit, sum);
             voucher.Click += (sV, eV) =>
             {
                 var button = sV as System.Windows.Controls.Button;
@@ -188,8 +188,8 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 {
                     var delEmpl = new ConfirmWindow(EnumConfirmWindowDialog.YesNo)
                     {
-                        Header = Language.AddToStackPanel_Warning,
-                        Message = String.Format(Language.AddToStackPanel_AreYouSureToDeleteVoucher0, result.Voucher.VoucherCode),
+                        Header = global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_Warning,
+                        Message = String.Format(global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_AreYouSureToDeleteVoucher0, result.Voucher.VoucherCode),
                     };
                     delEmpl.ShowDialog();
                     // Removal happens only on an explicit Yes; closing the dialog any other way
