@@ -32,7 +32,7 @@ namespace TallavanServer
 
         /// <summary>seed.json beside this assembly (copied to the output of referencing projects).</summary>
         public static string DefaultSeedPath =>
-            Path.Combine(Path.GetDirectoryName(typeof(LoyaltyServer).Assembly.Location) ?? ".", "seed.json");
+            Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json");
 
         /// <summary>Seeds from seed.json beside this assembly.</summary>
         public LoyaltyServer() : this(DefaultSeedPath)
