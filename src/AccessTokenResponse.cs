@@ -14,18 +14,6 @@ namespace Resto.Front.Api.DalneNix
         [JsonProperty("access_token")]
         public string AccessToken { get; set; }
 
-        [JsonProperty("token_type")]
-        public string TokenType { get; set; }
-
-        /// <summary>
-        /// Lifetime of the token in seconds.
-        /// </summary>
-        [JsonProperty("expires_in")]
-        public long ExpiresIn { get; set; }
-
-        [JsonProperty(".issued")]
-        public DateTimeOffset Issued { get; set; }
-
         /// <summary>
         /// When the token stops being accepted; a reply without it leaves MinValue, which makes
         /// the next call log in again.

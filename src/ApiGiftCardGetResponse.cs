@@ -10,9 +10,6 @@ namespace Resto.Front.Api.DalneNix
     {
         #region Public properties
 
-        [JsonProperty("GiftCard")]
-        public string GiftCard { get; set; }
-
         /// <summary>
         /// Settable: the payment processor rounds it to the currency's digits.
         /// </summary>

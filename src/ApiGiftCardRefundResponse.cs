@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace Resto.Front.Api.DalneNix
 {
     /// <summary>
@@ -7,17 +5,5 @@ namespace Resto.Front.Api.DalneNix
     /// </summary>
     public class ApiGiftCardRefundResponse : DefaultResponse<string>
     {
-        #region Public properties
-
-        [JsonProperty("GiftCard")]
-        public string GiftCard { get; set; }
-
-        /// <summary>
-        /// The card's balance after the refund.
-        /// </summary>
-        [JsonProperty("CashBalance")]
-        public decimal CashBalance { get; set; }
-
-        #endregion
     }
 }

@@ -1,5 +1,3 @@
-using Newtonsoft.Json;
-
 namespace Resto.Front.Api.DalneNix
 {
     /// <summary>
@@ -8,17 +6,5 @@ namespace Resto.Front.Api.DalneNix
     /// </summary>
     public class ApiGiftCardWithdrawResponse : DefaultResponse<string>
     {
-        #region Public properties
-
-        [JsonProperty("GiftCard")]
-        public string GiftCard { get; set; }
-
-        /// <summary>
-        /// The card's balance after the withdrawal.
-        /// </summary>
-        [JsonProperty("CashBalance")]
-        public decimal CashBalance { get; set; }
-
-        #endregion
     }
 }
