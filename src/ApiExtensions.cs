@@ -120,10 +120,9 @@ namespace Resto.Front.Api.DalneNix
         // var value = enumItem.GetEnumMemberValue();
         public static string GetEnumMemberValue(this System.Enum enumItem)
         {
-            // Only the first attribute on the member is read, and it is cast to
-            // EnumMemberAttribute. Null is returned when the member has no attributes.
+            // Null is returned when the member has no EnumMember attribute.
             var memInfo = enumItem.GetType().GetMember(enumItem.ToString())[0];
-            object[] attrs = memInfo.GetCustomAttributes(false);
+            object[] attrs = memInfo.GetCustomAttributes(typeof(System.Runtime.Serialization.EnumMemberAttribute), false);
             if (attrs != null && attrs.Length > 0)
             {
                 return ((System.Runtime.Serialization.EnumMemberAttribute)attrs[0]).Value;
@@ -137,7 +136,7 @@ namespace Resto.Front.Api.DalneNix
             if (operationService == null) throw new ArgumentNullException(nameof(operationService));
             try
             {
-                return operationService.AuthenticateByPin("12344321");
+                return operationService.AuthenticateByPin(Properties.Settings.Default.PluginUserPin);
             }
             catch (AuthenticationException)
             {
@@ -162,9 +161,8 @@ namespace Resto.Front.Api.DalneNix
         // если значение не распарсилось - возвращает defaultValue
         public static TEnum ToEnum<TEnum>(this string value, TEnum defaultValue)
         {
-            // A null value throws at Trim before any default can be returned. Whitespace-only text
-            // gives defaultValue.
-            if (string.IsNullOrEmpty(value.Trim()))
+            // Null and whitespace-only text give defaultValue.
+            if (string.IsNullOrEmpty(value?.Trim()))
             {
                 return defaultValue;
             }
@@ -184,13 +182,16 @@ namespace Resto.Front.Api.DalneNix
         {
             try
             {
-                // Only FormatException is caught, so the result for null or empty input depends on
-                // what the constructor throws.
+                // Null or empty input throws ArgumentException, malformed input FormatException.
                 MailAddress m = new MailAddress(emailaddress);
 
                 return true;
             }
             catch (FormatException)
+            {
+                return false;
+            }
+            catch (ArgumentException)
             {
                 return false;
             }

@@ -333,18 +333,14 @@ namespace Resto.Front.Api.DalneNix
             var order = PluginContext.Operations.GetOrderById(_order.Id);
             var result = false;
             IReadOnlyList<IAppliedDiscountItem> orderDiscounts = order.AppliedDiscounts;
-            // Returns true once any applied discount has a type name that differs from any
-            // configured service-charge name. With no applied discounts or no configured names the
-            // result is false.
-            foreach (var serviceCharge in Properties.Settings.Default.ServiceCharges)
+            // Returns true once any applied discount has a type name that is none of the
+            // configured service-charge names. With no applied discounts the result is false.
+            foreach (var orderPoint in orderDiscounts)
             {
-                foreach (var orderPoint in orderDiscounts)
+                if (!Properties.Settings.Default.ServiceCharges.Contains(orderPoint.Discount.DiscountType.Name))
                 {
-                    if (!orderPoint.Discount.DiscountType.Name.Equals(serviceCharge))
-                    {
-                        result = true;
-                        break;
-                    }
+                    result = true;
+                    break;
                 }
             }
             PluginContext.Log.Debug($"GetOtherDiscounts :: finished.");
@@ -451,12 +447,11 @@ namespace Resto.Front.Api.DalneNix
                 }
                 if (item is IOrderCompoundItem compoundItem)
                 {
-                    // A compound item without a secondary component is sent as quantity 0.5. At
-                    // price 12 that gives a total of 6. With both components each half counts as
-                    // 1.
+                    // A compound item without a secondary component is sent as quantity 1. With
+                    // both components each half counts as 0.5: at price 12 that gives a total of 6.
                     decimal multiplier = compoundItem.SecondaryComponent == null
-                        ? 0.5m
-                        : 1;
+                        ? 1
+                        : 0.5m;
                     if (compoundItem.PrimaryComponent != null)
                     {
                         var pc = compoundItem.PrimaryComponent;

@@ -224,9 +224,9 @@ namespace Resto.Front.Api.DalneNix
 
                 if (item is IOrderCompoundItem compoundItem)
                 {
-                    // A compound item without a secondary component counts its primary as half a
-                    // portion, and both halves count as one portion each when present.
-                    var amount = compoundItem.SecondaryComponent == null ? 0.5M : 1;
+                    // A compound item without a secondary component counts its primary as one
+                    // portion, and both halves count as half a portion each when present.
+                    var amount = compoundItem.SecondaryComponent == null ? 1 : 0.5M;
 
                     if (compoundItem.PrimaryComponent != null)
                     {

@@ -249,6 +249,8 @@ namespace Resto.Front.Api.DalneNix
         /// </summary>
         private static void ShutdownUiDispatcher()
         {
+            // No dispatcher was started when the constructor returned early.
+            if (System.Windows.Application.Current == null) return;
             // Stops the dispatcher loop. The Join below waits until the UI thread has actually
             // exited, so Dispose returns only after UI work has ended.
             System.Windows.Application.Current.Dispatcher.InvokeShutdown();

@@ -123,8 +123,8 @@ namespace Resto.Front.Api.DalneNix {
 
 					var result = this.PostTransaction(transactionPostRequest);
 
-					// Item1 is null only when PostTransaction received no response object at all.
-					// Any response, success or error, ends the item's life in the queue, so a
+					// Item1 is null only when PostTransaction received no answer at all.
+					// Any answer, success or error, ends the item's life in the queue, so a
 					// rejected transaction is logged and dropped, not resent.
 					if (result.Item1 != null)
 					{
@@ -299,13 +299,15 @@ namespace Resto.Front.Api.DalneNix {
 		public string DownloadImage(string url, string voucherCode)
 		{
 			// The file is named after the voucher code, and an existing file is reused without
-			// downloading it again. The path is returned whether or not the download happened.
+			// downloading it again. A failed download leaves no file. The path is returned whether
+			// or not the download happened.
 			var tempFile = Path.Combine(PluginContext.Integration.GetDataStorageDirectoryPath(), voucherCode + ".png");
 
 			if (!File.Exists(tempFile))
 			{
-				// OpenWrite creates the file before the request runs, so the file exists even if
+				// OpenWrite creates the file before the request runs, so it is deleted again when
 				// the download fails.
+				IRestResponse response;
 				using (var toStream = File.OpenWrite(tempFile))
 				{
 					var request = new RestRequest(url)
@@ -320,7 +322,12 @@ namespace Resto.Front.Api.DalneNix {
 						}
 					};
 
-					this.restClient.DownloadData(request);
+					response = this.restClient.Execute(request);
+				}
+
+				if (response.ResponseStatus != ResponseStatus.Completed || response.StatusCode != HttpStatusCode.OK)
+				{
+					File.Delete(tempFile);
 				}
 			}
 
@@ -622,20 +629,17 @@ namespace Resto.Front.Api.DalneNix {
 				catch (JsonException jsonException)
 				{
 					PluginContext.Log.Error("DirectRequest :: JsonException.", jsonException);
-					// On failure the caller gets a new T2 with Response = false and Error set, not
-					// null. So T2 needs a public parameterless constructor. After the last failed
-					// attempt this object is what is returned, which means a non-null result does
-					// not by itself mean the host answered.
+					// When the answer cannot be read the caller gets a new T2 with Response = false
+					// and Error set, not null. So T2 needs a public parameterless constructor.
 					Result = (T2)Activator.CreateInstance(typeof(T2));
 					Result.TrySetProperty("Error", jsonException.Message);
 					Result.TrySetProperty("Response", false);
 				}
 				catch (Exception e)
 				{
+					// No answer at all: the caller gets null.
 					PluginContext.Log.Error("DirectRequest :: Exception.", e);
-					Result = (T2)Activator.CreateInstance(typeof(T2));
-					Result.TrySetProperty("Response", false);
-					Result.TrySetProperty("Error", e.Message);
+					Result = default(T2);
 				}
 
 				if (i >= Settings.Default.TriedCount) break;
@@ -655,6 +659,8 @@ namespace Resto.Front.Api.DalneNix {
 			// again first.
 			this.TimeExperied = DateTime.MinValue;
 			this.Token = string.Empty;
+			// Reconnect starts a new queue sender.
+			this.sendQueueTimer?.Dispose();
 		}
 	}
 #endregion

@@ -49,12 +49,16 @@ namespace Resto.Front.Api.DalneNix.Helpers
                     // Reached only when the code matches a voucher stored for this order;
                     // otherwise nothing changes and the button stays on the panel.
                     var result = tallavanUploader.RevertBasketBenefitRedemption(voucherObj.RedemptionID);
-                    // Only a successful revert is logged. The voucher is removed locally whether
-                    // or not the revert succeeds.
+                    // Only a successful revert is logged. A voucher whose revert failed stays, so
+                    // its redemption is not lost.
                     if (result != null && result.Response)
                     {
                         PluginContext.Log.Warn(
                             $"Voucher {voucherCode} in order {orderId} had RedemptionID and was return.");
+                    }
+                    else
+                    {
+                        return;
                     }
                 }
 

@@ -129,9 +129,9 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
             {
                 if (viewManager.ShowYesNoPopup(name, Language.Pay_NotAllVouchersRedeemRepeat))
                 {
-                    // When the cashier says yes, every voucher in the order is reverted and no
-                    // exception is thrown, so the payment call itself returns normally.
-                    OnPaymentDeleting(order, paymentItem, cashier, printer, viewManager, context);
+                    // Retries recursively for as long as the cashier keeps choosing yes; each pass
+                    // only covers vouchers that are not redeemed yet.
+                    Pay(sum, order, paymentItem, transactionId, pointOfSale, cashier, operationService, printer, viewManager, context);
                 }
                 else
                 {

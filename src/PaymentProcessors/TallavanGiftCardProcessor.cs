@@ -145,11 +145,11 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                 viewManager.ShowClosePopup(PluginHelpers.FrontName, string.Format(Language.OnPaymentAdded_CardBalance, dataFromWithdrawal.CardNumber, gc.CashBalance));
             }
 
-            // Adds up the payments of all other types, then caps the item at the remaining amount
-            // or the card balance, whichever is smaller. Example: order 100, other payments 30,
-            // balance 50 gives 50; with balance 90 it gives 70.
+            // Adds up the order's other payments, other gift cards included, then caps the item at
+            // the remaining amount or the card balance, whichever is smaller. Example: order 100,
+            // other payments 30, balance 50 gives 50; with balance 90 it gives 70.
             var resultFromGiftCards =
-                order.Payments?.Where(p => p.Type.Id != PaymentType.Id)?.Sum(x => x.Sum) ?? 0;
+                order.Payments?.Where(p => p.Id != paymentItem.Id)?.Sum(x => x.Sum) ?? 0;
             var temp = Math.Min(order.ResultSum - resultFromGiftCards, gc.CashBalance);
             operationService.ChangePaymentItemSum(temp, 0, temp, paymentItem,
                 operationService.GetOrderById(order.Id), operationService.GetCredentials());

@@ -19,7 +19,7 @@ namespace SQLCompact
             try
             {
                 const string SQL_DESCRIPTION = @"Microsoft SQL Server Compact Data Provider 4.0";
-                const string SQL_INVARIANT = @"System.Data.SqlServerCe.3.5";
+                const string SQL_INVARIANT = @"System.Data.SqlServerCe.4.0";
                 const string SQL_NAME = @".NET Framework Data Provider for Microsoft SQL Server Compact";
                 const string SQL_TYPE = @"System.Data.SqlServerCe.SqlCeProviderFactory, System.Data.SqlServerCe, Version=4.0.0.0, Culture=neutral, PublicKeyToken=89845dcd8080cc91";
 

@@ -43,11 +43,10 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     btnNo.Content = EnumConfirmWindowDialog.Cancel.GetEnumMemberValue();
                     break;
                 case EnumConfirmWindowDialog.YesNoCancel:
-                    // All three buttons are hidden, so the window can only be closed from its
-                    // frame and WindowState stays New.
-                    btnYes.Visibility = Visibility.Hidden;
-                    btnNo.Visibility = Visibility.Hidden;
-                    btnOther.Visibility = Visibility.Hidden;
+                    // All three buttons show: Yes, Cancel and No.
+                    btnYes.Visibility = Visibility.Visible;
+                    btnNo.Visibility = Visibility.Visible;
+                    btnOther.Visibility = Visibility.Visible;
                     break;
                 case EnumConfirmWindowDialog.Ok:
                 case EnumConfirmWindowDialog.Cancel:

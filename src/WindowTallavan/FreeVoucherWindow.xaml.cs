@@ -139,8 +139,8 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                         var response = uploader.PostBasketRedeemBenefit(req);
                         if (response != null && response.Response)
                         {
-                            // The discount amount and redemption id from the response are shown on
-                            // the button; the id becomes the button Tag used later for removal.
+                            // The discount amount from the response is shown on the button; its Tag
+                            // is the voucher code used later for removal.
                             AddToStackPanel(result, response.DiscountItem.DiscountAmount, response.DiscountItem.RedemptionId);
                             PluginHelpers.TallavanStorage.AddFreeVoucher(order.Id, result.Voucher.VoucherCode, result, response);
                         }

@@ -360,6 +360,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             {
                 WindowStateLocal = EnumWindowState.Cancel;
                 Close();
+                return;
             }
 
             var listDepositInOrder = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
@@ -442,7 +443,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                             var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, apiConfirmResponse)
                             {
                                 Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
-                                Message = string.Join(", ", redeemAnswer.Error)
+                                Message = string.Join(", ", redeemAnswer?.Error ?? new List<string>() { global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_UnknownError })
                             };
                             dialog.ShowDialog();
                         }
@@ -464,17 +465,17 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             else
             {
                 string test = string.Empty;
-                if (apiConfirmResponse.Redemptionerrors?.Any() == true)
+                if (apiConfirmResponse?.Redemptionerrors?.Any() == true)
                 {
                     test += string.Join(", ", apiConfirmResponse.Redemptionerrors);
                 }
                 // "Not found" is added only when there is no Error and the redemption list is
                 // present but empty.
-                if (apiConfirmResponse.Error == null && apiConfirmResponse.Redemptionerrors?.Any() == false)
+                if (apiConfirmResponse?.Error == null && apiConfirmResponse?.Redemptionerrors?.Any() == false)
                 {
                     test += global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherNotFound;
                 }
-                if (apiConfirmResponse.Error != null)
+                if (apiConfirmResponse?.Error != null)
                 {
                     test += string.Join(", ", apiConfirmResponse.Error);
                 }

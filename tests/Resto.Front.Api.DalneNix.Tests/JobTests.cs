@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Resto.Front.Api.DalneNix.PaymentProcessors;
 using Resto.Front.Api.DalneNix.Resources;
@@ -80,6 +81,9 @@ namespace Resto.Front.Api.DalneNix.Tests
 
             Assert.Contains("PresentationFramework", e.Message);
             Assert.Contains(nameof(MenuHelper), e.Message);
+
+            // A voucher image that could not be fetched leaves no file, so the next window tries again.
+            Assert.False(File.Exists(f.Uploader.DownloadImage(f.Server.BaseUrl + "images/none.png", "NOIMAGE")));
         }
 
         [Fact]
@@ -118,8 +122,13 @@ namespace Resto.Front.Api.DalneNix.Tests
         {
             var tokens = f.Server.IssuedTokenCount;
             var messages = Host.Messages.Count;
+            // Disposing the uploader stops its queue sender; Reconnect starts a new one.
+            f.Uploader.Dispose();
+            var timer = f.UploaderField<Timer>("sendQueueTimer");
+            Assert.Throws<ObjectDisposedException>(() => timer.Change(Timeout.Infinite, Timeout.Infinite));
 
             Host.PressPluginsMenuButton("Tallavan : Reconnect");
+            Assert.NotSame(timer, f.UploaderField<Timer>("sendQueueTimer"));
 
             Assert.Equal(tokens + 1, f.Server.IssuedTokenCount);
             Assert.Equal(Language.TallavanUploader_Login_ConnectionEstablished, Host.Messages.Skip(messages).Single().Message);
@@ -210,6 +219,22 @@ namespace Resto.Front.Api.DalneNix.Tests
             var redemption = Storage.GetAllVouchersInOrder(order.Id).Single().RedemptionID;
             Host.AddPayment(order, "Cash", order.ResultSum - 5m);
 
+            // A confirmation that fails is tried again on yes, and the payment stops on no.
+            var asked = Vm.YesNoQuestions.Count;
+            var port = f.Server.Port;
+            f.Server.Stop();
+            Vm.AnswerYesNo(true);
+            try
+            {
+                Assert.Throws<PaymentActionFailedException>(() => Host.CloseOrder(order));
+            }
+            finally
+            {
+                f.Server.Start(port);
+            }
+            Assert.Equal(2, Vm.YesNoQuestions.Skip(asked).Count(q => q.Message == Language.Pay_NotAllVouchersRedeemRepeat));
+            Assert.Equal(RedemptionStatus.Pending, f.Server.Redemptions.Single(r => r.RedemptionId == redemption).Status);
+
             Host.CloseOrder(order);
             Assert.True(Storage.GetAllVouchersInOrder(order.Id).Single().Redeem);
             Assert.Equal(RedemptionStatus.Confirmed, f.Server.Redemptions.Single(r => r.RedemptionId == redemption).Status);
@@ -245,6 +270,12 @@ namespace Resto.Front.Api.DalneNix.Tests
             Assert.Equal(12.34m, item.Sum);
             Assert.Contains("6001000000000029", Vm.ClosePopups.Last().Message);
             Assert.Equal(12.34m, Storage.GetGiftCardsInOrder(order.Id).Single().Balance);
+
+            // A second card only covers what the first one leaves.
+            Vm.AnswerCard("6001000000000011");
+            var second = Host.AddPayment(order, "TallavanGiftCard", order.ResultSum);
+            Assert.Equal(order.ResultSum - 12.34m, second.Sum);
+            Host.DeletePayment(order, second);
 
             Host.AddPayment(order, "Cash", order.ResultSum - 12.34m);
             Host.CloseOrder(order);
@@ -298,11 +329,23 @@ namespace Resto.Front.Api.DalneNix.Tests
             var order = f.NewOrder("Take Away");
             AddMemberVoucher(order, "MV15ALICE");
             Host.AddPayment(order, "Card", order.ResultSum);
+            bool Queued() => PluginHelpers.QueueStorage.GetQueue().Any(q => System.Text.Encoding.UTF8.GetString(q.Data.ToArray()).Contains(order.Id.ToString()));
 
             Host.CloseOrder(order);
 
-            var queued = PluginHelpers.QueueStorage.GetQueue();
-            Assert.Contains(queued, q => System.Text.Encoding.UTF8.GetString(q.Data.ToArray()).Contains(order.Id.ToString()));
+            Assert.True(Queued());
+            // While the service cannot be reached, the transaction stays queued.
+            var port = f.Server.Port;
+            f.Server.Stop();
+            try
+            {
+                typeof(TallavanUploader).GetMethod("SendToTallavanQueue", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.Uploader, new object[] { null });
+                Assert.True(Queued());
+            }
+            finally
+            {
+                f.Server.Start(port);
+            }
             RecordedTransaction sent = null;
             for (var i = 0; i < 40 && sent == null; i++)
             {
@@ -314,7 +357,7 @@ namespace Resto.Front.Api.DalneNix.Tests
             Assert.Equal("Collection", sent.OrderType);
             Assert.Equal("Card", sent.Payments.Single().PaymentMethod);
             Thread.Sleep(500);
-            Assert.DoesNotContain(PluginHelpers.QueueStorage.GetQueue(), q => System.Text.Encoding.UTF8.GetString(q.Data.ToArray()).Contains(order.Id.ToString()));
+            Assert.False(Queued());
         }
 
         [Fact]

@@ -61,6 +61,15 @@ namespace Resto.Front.Api.DalneNix.Tests
         public T Field<T>(string name) =>
             (T)typeof(TallavanLoyalty).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Plugin);
 
+        public T UploaderField<T>(string name) =>
+            (T)typeof(TallavanUploader).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Uploader);
+
+        /// <summary>
+        /// Lets the uploader's token run out, so that its next call logs in first.
+        /// </summary>
+        public void ExpireToken() =>
+            typeof(TallavanUploader).GetField("TimeExperied", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Uploader, DateTime.MinValue);
+
         /// <summary>
         /// A new order: a burger with two cheese and a cola, 14.50.
         /// </summary>

@@ -70,6 +70,8 @@ namespace Resto.Front.Api.DalneNix.Tests
             Assert.Equal("Alice", u.GetCustomerDetail(new ApiLoyaltyGetCustomerDetailsRequest(1001)).Firstname);
             Assert.True("a.b@c.example".IsValidEmail());
             Assert.False("+447700900101".IsValidEmail());
+            Assert.False("".IsValidEmail());
+            Assert.False(((string)null).IsValidEmail());
         }
 
         [Fact]
@@ -123,10 +125,10 @@ namespace Resto.Front.Api.DalneNix.Tests
         }
 
         [Fact]
-        public void DirectRequest_RenewsAnExpiredTokenAndTurnsAFailureIntoResponseFalse()
+        public void DirectRequest_RenewsAnExpiredTokenAndGivesNullWithoutAnswer()
         {
             var tokens = f.Server.IssuedTokenCount;
-            f.Uploader.Dispose();
+            f.ExpireToken();
             Assert.Equal(120m, f.Uploader.GetBalance(1001));
             Assert.Equal(tokens + 1, f.Server.IssuedTokenCount);
 
@@ -134,9 +136,7 @@ namespace Resto.Front.Api.DalneNix.Tests
             f.Server.Stop();
             try
             {
-                var card = f.Uploader.GetGiftCard("6001000000000011");
-                Assert.False(card.Response);
-                Assert.False(string.IsNullOrEmpty(card.Error));
+                Assert.Null(f.Uploader.GetGiftCard("6001000000000011"));
             }
             finally
             {
@@ -154,7 +154,7 @@ namespace Resto.Front.Api.DalneNix.Tests
             {
                 // No login, so no answer at all.
                 Settings.Default["Password"] = "wrong";
-                f.Uploader.Dispose();
+                f.ExpireToken();
                 PluginHelpers.QueueStorage.AddToQueue(request);
                 send.Invoke(f.Uploader, new object[] { null });
                 Assert.True(Queued());
@@ -202,6 +202,16 @@ namespace Resto.Front.Api.DalneNix.Tests
             Assert.Equal(1.5m, total);
             Assert.Equal(1.5m, byItem[burger.Id]);
 
+            try
+            {
+                Settings.Default["ServiceCharges"] = new StringCollection { "Tips", "Service charge" };
+                Assert.False(order.GetOtherDiscounts());
+            }
+            finally
+            {
+                Settings.Default["ServiceCharges"] = new StringCollection { "Service charge" };
+            }
+
             Host.AddDiscount(order, "Happy hour", 2m);
             Assert.True(order.GetOtherDiscounts());
             Assert.Null(f.NewOrder().GetSeviceChargeSum().Item2);
@@ -212,16 +222,19 @@ namespace Resto.Front.Api.DalneNix.Tests
         {
             var order = f.NewOrder();
             Host.AddCompoundItem(order, f.Burger);
+            Host.AddCompoundItem(order, f.Burger, f.Cola);
             Host.DeleteItem(order, order.Items[1]);
 
+            // A whole compound item counts as one portion, each half of a split one as half.
             var basket = order.PrepareIOrderToBasket();
-            Assert.Equal(new[] { "B1", "B1" }, basket.BasketItems.Select(i => i.ProductCode));
+            Assert.Equal(new[] { "B1", "B1", "B1", "C1" }, basket.BasketItems.Select(i => i.ProductCode));
             Assert.Equal(2m, basket.BasketItems[0].ModifierItems.Single().Quantity);
-            Assert.Equal(0.5m, basket.BasketItems[1].Quantity);
-            Assert.Equal(5m, basket.BasketItems[1].TotalAmount);
+            Assert.Equal(new[] { 1m, 0.5m, 0.5m }, basket.BasketItems.Skip(1).Select(i => i.Quantity));
+            Assert.Equal(10m, basket.BasketItems[1].TotalAmount);
 
             var redeem = PluginHelpers.PrepareBasket(order.Id, "FREE5", 1001);
-            Assert.Equal(new[] { "B1", "M1", "B1" }, redeem.Basket.BasketItems.Select(i => i.ProductCode));
+            Assert.Equal(new[] { "B1", "M1", "B1", "B1", "C1" }, redeem.Basket.BasketItems.Select(i => i.ProductCode));
+            Assert.Equal(new[] { 1m, 0.5m, 0.5m }, redeem.Basket.BasketItems.Skip(2).Select(i => i.Quantity));
             Assert.All(redeem.Basket.BasketItems, i => Assert.Equal(1001, i.CustomerId));
         }
 
