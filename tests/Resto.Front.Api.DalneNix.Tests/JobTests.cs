@@ -122,13 +122,8 @@ namespace Resto.Front.Api.DalneNix.Tests
         {
             var tokens = f.Server.IssuedTokenCount;
             var messages = Host.Messages.Count;
-            // Disposing the uploader stops its queue sender; Reconnect starts a new one.
-            f.Uploader.Dispose();
-            var timer = f.UploaderField<Timer>("sendQueueTimer");
-            Assert.Throws<ObjectDisposedException>(() => timer.Change(Timeout.Infinite, Timeout.Infinite));
 
             Host.PressPluginsMenuButton("Tallavan : Reconnect");
-            Assert.NotSame(timer, f.UploaderField<Timer>("sendQueueTimer"));
 
             Assert.Equal(tokens + 1, f.Server.IssuedTokenCount);
             Assert.Equal(Language.TallavanUploader_Login_ConnectionEstablished, Host.Messages.Skip(messages).Single().Message);

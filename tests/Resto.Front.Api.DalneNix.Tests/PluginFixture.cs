@@ -61,9 +61,6 @@ namespace Resto.Front.Api.DalneNix.Tests
         public T Field<T>(string name) =>
             (T)typeof(TallavanLoyalty).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Plugin);
 
-        public T UploaderField<T>(string name) =>
-            (T)typeof(TallavanUploader).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Uploader);
-
         /// <summary>
         /// Lets the uploader's token run out, so that its next call logs in first.
         /// </summary>
