@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using Resto.Front.Api.DalneNix.PaymentProcessors;
 using Resto.Front.Api.DalneNix.Resources;
@@ -216,17 +215,8 @@ namespace Resto.Front.Api.DalneNix.Tests
 
             // A confirmation that fails is tried again on yes, and the payment stops on no.
             var asked = Vm.YesNoQuestions.Count;
-            var port = f.Server.Port;
-            f.Server.Stop();
             Vm.AnswerYesNo(true);
-            try
-            {
-                Assert.Throws<PaymentActionFailedException>(() => Host.CloseOrder(order));
-            }
-            finally
-            {
-                f.Server.Start(port);
-            }
+            f.WhileServiceIsDown(() => Assert.Throws<PaymentActionFailedException>(() => Host.CloseOrder(order)));
             Assert.Equal(2, Vm.YesNoQuestions.Skip(asked).Count(q => q.Message == Language.Pay_NotAllVouchersRedeemRepeat));
             Assert.Equal(RedemptionStatus.Pending, f.Server.Redemptions.Single(r => r.RedemptionId == redemption).Status);
 
@@ -330,17 +320,11 @@ namespace Resto.Front.Api.DalneNix.Tests
 
             Assert.True(Queued());
             // While the service cannot be reached, the transaction stays queued.
-            var port = f.Server.Port;
-            f.Server.Stop();
-            try
+            f.WhileServiceIsDown(() =>
             {
-                typeof(TallavanUploader).GetMethod("SendToTallavanQueue", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(f.Uploader, new object[] { null });
+                f.SendQueue();
                 Assert.True(Queued());
-            }
-            finally
-            {
-                f.Server.Start(port);
-            }
+            });
             RecordedTransaction sent = null;
             for (var i = 0; i < 40 && sent == null; i++)
             {

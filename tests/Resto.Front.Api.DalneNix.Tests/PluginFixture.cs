@@ -68,6 +68,29 @@ namespace Resto.Front.Api.DalneNix.Tests
             typeof(TallavanUploader).GetField("TimeExperied", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Uploader, DateTime.MinValue);
 
         /// <summary>
+        /// One pass of the uploader's queue sender, as its timer runs it.
+        /// </summary>
+        public void SendQueue() =>
+            typeof(TallavanUploader).GetMethod("SendToTallavanQueue", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Uploader, new object[] { null });
+
+        /// <summary>
+        /// Runs the action while the loyalty service cannot be reached, then starts it again on its port.
+        /// </summary>
+        public void WhileServiceIsDown(Action action)
+        {
+            var port = Server.Port;
+            Server.Stop();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                Server.Start(port);
+            }
+        }
+
+        /// <summary>
         /// A new order: a burger with two cheese and a cola, 14.50.
         /// </summary>
         public StandInOrder NewOrder(string orderType = null)

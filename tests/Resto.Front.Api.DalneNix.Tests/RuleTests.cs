@@ -132,22 +132,12 @@ namespace Resto.Front.Api.DalneNix.Tests
             Assert.Equal(120m, f.Uploader.GetBalance(1001));
             Assert.Equal(tokens + 1, f.Server.IssuedTokenCount);
 
-            var port = f.Server.Port;
-            f.Server.Stop();
-            try
-            {
-                Assert.Null(f.Uploader.GetGiftCard("6001000000000011"));
-            }
-            finally
-            {
-                f.Server.Start(port);
-            }
+            f.WhileServiceIsDown(() => Assert.Null(f.Uploader.GetGiftCard("6001000000000011")));
         }
 
         [Fact]
         public void Queue_DropsAnUnansweredItemAfterMaxLiveTime()
         {
-            var send = typeof(TallavanUploader).GetMethod("SendToTallavanQueue", BindingFlags.NonPublic | BindingFlags.Instance);
             var request = new ApiTransactionPostRequest { ExternalId = Guid.NewGuid().ToString() };
             bool Queued() => PluginHelpers.QueueStorage.GetQueue().Any(q => System.Text.Encoding.UTF8.GetString(q.Data.ToArray()).Contains(request.ExternalId));
             try
@@ -156,11 +146,11 @@ namespace Resto.Front.Api.DalneNix.Tests
                 Settings.Default["Password"] = "wrong";
                 f.ExpireToken();
                 PluginHelpers.QueueStorage.AddToQueue(request);
-                send.Invoke(f.Uploader, new object[] { null });
+                f.SendQueue();
                 Assert.True(Queued());
 
                 Settings.Default["MaxLiveTime"] = 0d;
-                send.Invoke(f.Uploader, new object[] { null });
+                f.SendQueue();
                 Assert.False(Queued());
                 Assert.Contains(Host.Log.Entries, e => e.Text.Contains("Operation has been deleted by timeout."));
             }
