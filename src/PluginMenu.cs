@@ -15,13 +15,13 @@ namespace Resto.Front.Api.DalneNix
         }
 
         /// <summary>
-        /// Builds a new list on each access; the ids 10001 and 10002 tell the two order screen menu
+        /// Builds a new list on each access; the ids in PluginMenuId tell the two order screen menu
         /// entries apart.
         /// </summary>
         public static List<PluginMenu> PluginOrderScreenMenu => new List<PluginMenu>
         {
-            new PluginMenu(10001, Language.PluginMenu_GuestCheckIn),
-            new PluginMenu(10002, Language.PluginMenu_VouchersAction)
+            new PluginMenu(PluginMenuId.LoyaltyPrograms, Language.PluginMenu_GuestCheckIn),
+            new PluginMenu(PluginMenuId.VouchersPrograms, Language.PluginMenu_VouchersAction)
         };
     }
 }
