@@ -183,7 +183,7 @@ namespace Resto.Front.Api.DalneNix
             try
             {
                 // Null or empty input throws ArgumentException, malformed input FormatException.
-                MailAddress m = new MailAddress(emailaddress);
+                new MailAddress(emailaddress);
 
                 return true;
             }

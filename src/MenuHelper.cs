@@ -49,7 +49,6 @@ namespace Resto.Front.Api.DalneNix
                 return;
             }
             var ts = new CancellationTokenSource();
-            CancellationToken ct = ts.Token;
             FreeVoucherWindow wpfWindow = null;
             PluginContext.Log.Debug("OrderEditScreenWindow external screen started.");
             // The task only hands the dialog to the WPF dispatcher. ShowDialog therefore runs on
@@ -111,18 +110,12 @@ namespace Resto.Front.Api.DalneNix
         }
         public static Sql.Clients GetCustomerIdFromOrder(this IOrder ord)
         {
-            Sql.Clients customerId = null;
-            var queryresult = PluginHelpers.TallavanStorage.GetCustomerId(ord.Id);
-            if (queryresult != null)
-            {
-                customerId = queryresult;
-            }
-            return customerId;
+            return PluginHelpers.TallavanStorage.GetCustomerId(ord.Id);
         }
         /// <summary>
         /// Получение объекта клиента по Id клиента хранимой в order
         /// </summary>
-        public static Resto.Front.Api.DalneNix.ApiLoyaltyGetCustomerDetailsResponse GetCustomerDetailFromTallavan(this IOrder order, TallavanUploader uploader, IOperationService os)
+        public static ApiLoyaltyGetCustomerDetailsResponse GetCustomerDetailFromTallavan(this IOrder order, TallavanUploader uploader, IOperationService os)
         {
             ApiLoyaltyGetCustomerDetailsResponse clientDetail = null;
             if (CheckCustomerInOrder(order))
@@ -152,13 +145,13 @@ namespace Resto.Front.Api.DalneNix
                 var barcodeInputDialogResult = vm.ShowExtendedKeyboardDialog(Language.AddButtonToOrderEditScreen_ReadQrOrEnterMemberId, "", false, 50, false, false, false, true);
                 if (barcodeInputDialogResult == null)
                     return null;
-                if (barcodeInputDialogResult is BarcodeInputDialogResult)
+                if (barcodeInputDialogResult is BarcodeInputDialogResult barcodeResult)
                 {
-                    barcode = ((BarcodeInputDialogResult)barcodeInputDialogResult).Barcode;
+                    barcode = barcodeResult.Barcode;
                 }
-                else if (barcodeInputDialogResult is StringInputDialogResult)
+                else if (barcodeInputDialogResult is StringInputDialogResult stringResult)
                 {
-                    barcode = ((StringInputDialogResult)barcodeInputDialogResult).Result;
+                    barcode = stringResult.Result;
                 }
                 vm.ChangeProgressBarMessage(Language.AddButtonToOrderEditScreen_GettingDataFromTallavan);
                 long memberId = 0;
@@ -207,7 +200,6 @@ namespace Resto.Front.Api.DalneNix
             }
 
             var ts = new CancellationTokenSource();
-            CancellationToken ct = ts.Token;
             OrderEditScreenWindow wpfWindow = null;
             PluginContext.Log.Debug("OrderEditScreenWindow external screen started.");
             // The same dispatcher pattern as the voucher window. The member window must have
@@ -391,10 +383,8 @@ namespace Resto.Front.Api.DalneNix
                 }
             }
 
-            var resultDictionary = serviceChargesByOrderItemId;
             // Sign flip as above: matches of -10 and -5 give a total of 15. Null stays null.
-            var resultDataSum = -seviceChargeSum;
-            return (resultDictionary, resultDataSum);
+            return (serviceChargesByOrderItemId, -seviceChargeSum);
         }
 
         /// <summary>

@@ -47,10 +47,8 @@ namespace Resto.Front.Api.DalneNix {
 
 			var isConnect = false;
 
-			jwtAuthenticator = null;
 			jwtAuthenticator = new JwtAuthenticator(PluginHelpers.PluginName);
 
-			restClient = null;
 			restClient = new RestClient(EndPoint);
 			restClient.ThrowOnAnyError = false;
 			restClient.ThrowOnDeserializationError = false;
@@ -161,14 +159,9 @@ namespace Resto.Front.Api.DalneNix {
 
 		internal ApiGiftCardRefundResponse GiftCardRefund(ApiGiftCardRefundRequest request)
 		{
-			ApiGiftCardRefundResponse response = null;
 			request.LocationId = this.LocationID;
 			PluginContext.Log.Debug("Uploader.GiftCardRefund :: started.");
-			var giftCardRefund = this.DirectRequest<ApiGiftCardRefundRequest, ApiGiftCardRefundResponse>(request);
-			if (giftCardRefund != null)
-			{
-				response = giftCardRefund;
-			}
+			var response = this.DirectRequest<ApiGiftCardRefundRequest, ApiGiftCardRefundResponse>(request);
 
 			PluginContext.Log.Debug("Uploader.GiftCardRefund :: finished.");
 			return response;
@@ -176,14 +169,9 @@ namespace Resto.Front.Api.DalneNix {
 
 		internal ApiGiftCardWithdrawResponse GiftCardWithdraw(ApiGiftCardWithdrawRequest request)
 		{
-			ApiGiftCardWithdrawResponse response = null;
 			request.LocationId = this.LocationID;
 			PluginContext.Log.Debug("Uploader.GiftCardWithdraw :: started.");
-			var giftCardWithdraw = this.DirectRequest<ApiGiftCardWithdrawRequest, ApiGiftCardWithdrawResponse>(request);
-			if (giftCardWithdraw != null)
-			{
-				response = giftCardWithdraw;
-			}
+			var response = this.DirectRequest<ApiGiftCardWithdrawRequest, ApiGiftCardWithdrawResponse>(request);
 
 			PluginContext.Log.Debug("Uploader.GiftCardWithdraw :: finished.");
 			return response;
@@ -191,13 +179,8 @@ namespace Resto.Front.Api.DalneNix {
 
 		internal ApiGiftCardGetResponse GetGiftCard(string giftCardNumber)
 		 {
-			ApiGiftCardGetResponse response = null;
 			PluginContext.Log.Debug("Uploader.GetGiftCard :: started.");
-			var giftCard = this.DirectRequest<ApiGiftCardGetRequest, ApiGiftCardGetResponse>(new ApiGiftCardGetRequest(giftCardNumber));
-			if (giftCard != null)
-			{
-				response = giftCard;
-			}
+			var response = this.DirectRequest<ApiGiftCardGetRequest, ApiGiftCardGetResponse>(new ApiGiftCardGetRequest(giftCardNumber));
 
 			PluginContext.Log.Debug("Uploader.GetGiftCard :: finished.");
 			return response;
@@ -336,46 +319,29 @@ namespace Resto.Front.Api.DalneNix {
 		public ApiBasketConfirmRedeemBenefitResponse BasketConfirmRedeemBenefit(string redemptionId)
 		{
 			PluginContext.Log.Debug("Uploader.RevertBasketBenefitRedemption :: started.");
-			ApiBasketConfirmRedeemBenefitResponse result = null;
 			var response = DirectRequest<ApiBasketConfirmRedeemBenefitRequest, ApiBasketConfirmRedeemBenefitResponse>(new ApiBasketConfirmRedeemBenefitRequest(redemptionId));
 
-			if (response != null)
-			{
-				result = response;
-			}
-
 			PluginContext.Log.Debug("Uploader.RevertBasketBenefitRedemption :: finished.");
-			return result;
+			return response;
 		}
 		public ApiBasketRevertBenefitRedemptionResponse RevertBasketBenefitRedemption(string redemptionId)
 		{
 			PluginContext.Log.Debug("Uploader.RevertBasketBenefitRedemption :: started.");
-			ApiBasketRevertBenefitRedemptionResponse result = null;
 			var response = DirectRequest<ApiBasketRevertBenefitRedemptionRequest, ApiBasketRevertBenefitRedemptionResponse>(new ApiBasketRevertBenefitRedemptionRequest(redemptionId));
-			
-			if (response != null)
-			{
-				result = response;
-			}
 
 			PluginContext.Log.Debug("Uploader.RevertBasketBenefitRedemption :: finished.");
-			return result;
+			return response;
 		}
 
 		public ApiBasketRedeemBenefitResponse PostBasketRedeemBenefit(ApiBasketRedeemBenefitRequest redeemBenefit)
 		{
 			PluginContext.Log.Debug("Uploader.PostBasketRedeemBenefit :: started.");
-			ApiBasketRedeemBenefitResponse result = null;
 			// The location goes on the basket, not on the top-level request.
 			redeemBenefit.Basket.LocationId = this.LocationID;
 			var response = this.DirectRequest<ApiBasketRedeemBenefitRequest, ApiBasketRedeemBenefitResponse>(redeemBenefit);
-			if (response != null)
-			{
-				result = response;
-			}
 
 			PluginContext.Log.Debug("Uploader.PostBasketRedeemBenefit :: finished.");
-			return result;
+			return response;
 		}
 
 		public bool PostProducts(ApiProductPostRequest apiProductPostRequest)
@@ -399,15 +365,10 @@ namespace Resto.Front.Api.DalneNix {
 		{
 			PluginContext.Log.Debug("Uploader.VoucherGet :: started.");
 			var request = new ApiVoucherGetRequest(voucherGet);
-			ApiVoucherGetResponse result = null;
 			var response = this.DirectRequest<ApiVoucherGetRequest, ApiVoucherGetResponse>(request);
-			if (response != null)
-			{
-				result = response;
-			}
 
 			PluginContext.Log.Debug("Uploader.VoucherGet :: finished.");
-			return result;
+			return response;
 		}
 
 		public bool PostProductGroups(ApiProductPostProductGroupRequest apiProductPostProductGroupRequest)

@@ -31,10 +31,9 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         {
             get
             {
-                var result = PluginContext.Operations.GetActivePaymentTypes(key).FirstOrDefault(
+                return PluginContext.Operations.GetActivePaymentTypes(key).FirstOrDefault(
                     pt => pt.Kind == PaymentTypeKind.External &&
                           PluginContext.Operations.GetPaymentSystemKey(pt) == key);
-                return result;
             }
         }
 

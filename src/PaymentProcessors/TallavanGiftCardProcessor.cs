@@ -31,10 +31,9 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         {
             get
             {
-                var result = PluginContext.Operations.GetActivePaymentTypes(key).FirstOrDefault(
+                return PluginContext.Operations.GetActivePaymentTypes(key).FirstOrDefault(
                     pt => pt.Kind == PaymentTypeKind.External &&
                           PluginContext.Operations.GetPaymentSystemKey(pt) == key);
-                return result;
             }
         }
         public TallavanGiftCardProcessor(TallavanUploader _uploader)
@@ -63,12 +62,12 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
             // stored.
             if (inputDialogResult == null)
                 throw new PaymentActionCancelledException();
-            else if (inputDialogResult is BarcodeInputDialogResult)
-                cardId = ((BarcodeInputDialogResult)inputDialogResult).Barcode;
-            else if (inputDialogResult is StringInputDialogResult)
-                cardId = ((StringInputDialogResult)inputDialogResult).Result;
-            else if (inputDialogResult is CardInputDialogResult)
-                cardId = ((CardInputDialogResult)inputDialogResult).Track2;
+            else if (inputDialogResult is BarcodeInputDialogResult barcodeResult)
+                cardId = barcodeResult.Barcode;
+            else if (inputDialogResult is StringInputDialogResult stringResult)
+                cardId = stringResult.Result;
+            else if (inputDialogResult is CardInputDialogResult cardResult)
+                cardId = cardResult.Track2;
 
             // The same card cannot be added twice to one order.
             if (PluginHelpers.TallavanStorage.CheckExistGiftCardInOrder(orderId, cardId))

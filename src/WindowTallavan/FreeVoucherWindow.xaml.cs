@@ -107,7 +107,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     new ConfirmWindow(EnumConfirmWindowDialog.Ok)
                     {
                         Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
-                        Message = String.Join(", ", global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherAlreadyRegistred)
+                        Message = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherAlreadyRegistred
                     };
                 errorResponse.ShowDialog();
                 return;
@@ -215,7 +215,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     // VoucherData holds the UTF-8 JSON of the original lookup response, rebuilt
                     // here to recreate the button exactly as when it was added.
                     var result = JsonConvert.DeserializeObject<ApiVoucherGetResponse>(System.Text.Encoding.UTF8.GetString(cl.VoucherData.ToArray()));
-                    AddToStackPanel(result, cl?.VoucherSum ?? null, cl?.RedemptionID ?? null);
+                    AddToStackPanel(result, cl.VoucherSum, cl.RedemptionID);
                 }
             }
         }

@@ -173,9 +173,8 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 btnOk.SetValue(Grid.ColumnProperty, 4);
                 btnPay.SetValue(Grid.ColumnProperty, 5);
 
-                var test = (Label) btnOk.FindName("lblBtnOk");
                 // Relabelled only. Clicking it still runs btnOk_Click and reports AddMember.
-                test.Content = "Cancel";
+                lblBtnOk.Content = "Cancel";
                 FillGuestData(_apiLoyaltyGetCustomerDetailsResponse);
                 RecalculatePointSum();
             }
@@ -371,7 +370,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             {
                 // Stored voucher data is the UTF-8 JSON of the lookup response.
                 var apiConfirmResponse = JsonConvert.DeserializeObject<ApiVoucherGetResponse>(System.Text.Encoding.UTF8.GetString(item.VoucherData.ToArray()));
-                AddToStackPanel(apiConfirmResponse, item?.VoucherSum, item?.RedemptionID ?? null);
+                AddToStackPanel(apiConfirmResponse, item.VoucherSum, item.RedemptionID);
             }
         }
 
@@ -411,7 +410,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             {
                 var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok);
                 dialog.Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error;
-                dialog.Message = string.Join(", ", new string[] { global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherAlreadyRegistred });
+                dialog.Message = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherAlreadyRegistred;
                 dialog.ShowDialog();
                 return;
             }
