@@ -106,10 +106,10 @@ namespace Resto.Front.Api.DalneNix
         /// Weekday selection entries; only entries with IsSelected true count as chosen.
         /// </summary>
         [JsonProperty("WeekDays")]
-        public List<Chx> WeekDays { get; set; }
+        public List<SelectableItem> WeekDays { get; set; }
 
         [JsonProperty("DayHours")]
-        public List<Chx> DayHours { get; set; }
+        public List<SelectableItem> DayHours { get; set; }
 
         [JsonProperty("RandomID")]
         public string RandomId { get; set; }
@@ -251,7 +251,7 @@ namespace Resto.Front.Api.DalneNix
     /// <summary>
     /// Generic selectable entry used for weekday and hour lists.
     /// </summary>
-    public class Chx
+    public class SelectableItem
     {
         #region Public properties
 

@@ -30,11 +30,11 @@ namespace Resto.Front.Api.DalneNix
             PluginHelpers.TallavanStorage.DeleteGuestFromOrder(ord.Id, ctcId);
         }
 
-        public static bool CheckCustomerInOrder(this IOrder ord)
+        public static bool HasNoCustomer(this IOrder ord)
         {
             // Returns true when no member is attached to the order, so callers read true as "order
             // is free for a new member".
-            return PluginHelpers.TallavanStorage.GetCustomerId(ord.Id) == null;
+            return PluginHelpers.TallavanStorage.GetClient(ord.Id) == null;
         }
 
         /// <summary>
@@ -108,9 +108,9 @@ namespace Resto.Front.Api.DalneNix
 
             return result;
         }
-        public static Sql.Clients GetCustomerIdFromOrder(this IOrder ord)
+        public static Sql.Clients GetClientFromOrder(this IOrder ord)
         {
-            return PluginHelpers.TallavanStorage.GetCustomerId(ord.Id);
+            return PluginHelpers.TallavanStorage.GetClient(ord.Id);
         }
         /// <summary>
         /// Получение объекта клиента по Id клиента хранимой в order
@@ -118,15 +118,15 @@ namespace Resto.Front.Api.DalneNix
         public static ApiLoyaltyGetCustomerDetailsResponse GetCustomerDetailFromTallavan(this IOrder order, TallavanUploader uploader, IOperationService os)
         {
             ApiLoyaltyGetCustomerDetailsResponse clientDetail = null;
-            if (CheckCustomerInOrder(order))
+            if (HasNoCustomer(order))
             {
                 return null;
             }
-            var customerId = GetCustomerIdFromOrder(order);
+            var client = GetClientFromOrder(order);
             // An id of zero or below yields null without calling the loyalty service.
-            if (customerId.CustomerId > 0)
+            if (client.CustomerId > 0)
             {
-                clientDetail = uploader.GetCustomerDetail(new ApiLoyaltyGetCustomerDetailsRequest(customerId.CustomerId));
+                clientDetail = uploader.GetCustomerDetail(new ApiLoyaltyGetCustomerDetailsRequest(client.CustomerId));
             }
             return clientDetail;
         }
@@ -137,7 +137,7 @@ namespace Resto.Front.Api.DalneNix
             bool firstStartWindow = false;
             // An empty slot means a member must be identified first. Otherwise the stored member
             // is reloaded and the window opens for it.
-            if (CheckCustomerInOrder(order))
+            if (HasNoCustomer(order))
             {
                 var barcode = "";
                 // Input is capped at 50 characters and may come from a scanner or the keyboard.
@@ -279,7 +279,7 @@ namespace Resto.Front.Api.DalneNix
                             PluginContext.Log.Info("Remove voucher completed");
 
                             // если участник программы проставил бонусы - их нужно отменить
-                            var code = GetPointsReservationCodeFromOrder(order, GetCustomerIdFromOrder(order)?.CustomerId ?? 0);
+                            var code = GetPointsReservationCodeFromOrder(order, GetClientFromOrder(order)?.CustomerId ?? 0);
                             // Code 0 means nothing was reserved, so no cancel request is sent.
                             if (code > 0)
                             {
@@ -292,11 +292,11 @@ namespace Resto.Front.Api.DalneNix
                                     PluginContext.Log.Warn($"AddOrDeleteUserInOrder :: Remove reservation code {code} from order #{order.Number} ({order.Id}) not completed.");
                                 }
 
-                                var customerId = GetCustomerIdFromOrder(order);
+                                var client = GetClientFromOrder(order);
                                 // The stored reservation code is removed even when the cancel call
                                 // returned false. The warning logged above is the only record of a
                                 // failed cancel.
-                                PluginHelpers.TallavanStorage.AddOrDeletePointsReservationCode(order.Id, customerId.CustomerId, code, true);
+                                PluginHelpers.TallavanStorage.AddOrDeletePointsReservationCode(order.Id, client.CustomerId, code, true);
                             }
                             PluginContext.Log.Info("Remove points completed");
 
@@ -342,11 +342,11 @@ namespace Resto.Front.Api.DalneNix
         /// The first value maps order item ids to their service-charge amount. The second is the
         /// total, or null when no applied discount matches a configured name.
         /// </summary>
-        public static (Dictionary<Guid, decimal>, decimal?) GetSeviceChargeSum(this IOrder order)
+        public static (Dictionary<Guid, decimal>, decimal?) GetServiceChargeSum(this IOrder order)
         {
             IReadOnlyList<IAppliedDiscountItem> orderDiscounts = order.AppliedDiscounts;
             Dictionary<Guid, decimal> serviceChargesByOrderItemId = new Dictionary<Guid, decimal>();
-            decimal? seviceChargeSum = null;
+            decimal? serviceChargeSum = null;
             List<IAppliedDiscountItem> disc = new List<IAppliedDiscountItem>();
             foreach (var serviceCharge in Properties.Settings.Default.ServiceCharges)
             {
@@ -356,8 +356,8 @@ namespace Resto.Front.Api.DalneNix
                     // twice in settings adds the same discount twice.
                     if (orderPoint.Discount.DiscountType.Name.Equals(serviceCharge))
                     {
-                        seviceChargeSum ??= 0;
-                        seviceChargeSum += orderPoint.DiscountSum;
+                        serviceChargeSum ??= 0;
+                        serviceChargeSum += orderPoint.DiscountSum;
                         disc.Add(orderPoint);
                     }
                 }
@@ -384,7 +384,7 @@ namespace Resto.Front.Api.DalneNix
             }
 
             // Sign flip as above: matches of -10 and -5 give a total of 15. Null stays null.
-            return (serviceChargesByOrderItemId, -seviceChargeSum);
+            return (serviceChargesByOrderItemId, -serviceChargeSum);
         }
 
         /// <summary>

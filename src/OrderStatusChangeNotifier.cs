@@ -25,7 +25,7 @@ namespace Resto.Front.Api.DalneNix
 
         private void QueueTransaction(IOrder order)
         {
-            var client = order.GetCustomerIdFromOrder();
+            var client = order.GetClientFromOrder();
             // Host payment type and order type names map onto the service's through the settings;
             // a name not listed there takes the default.
             var request = new ApiTransactionPostRequest
@@ -35,7 +35,7 @@ namespace Resto.Front.Api.DalneNix
                 CustomerId = client?.CustomerId,
                 PointsReservationCode = client?.PointsReservationCode,
                 Basket = order.PrepareIOrderToBasket(),
-                ServiceCharge = order.GetSeviceChargeSum().Item2,
+                ServiceCharge = order.GetServiceChargeSum().Item2,
                 OrderType = PluginHelpers.OrderTypes.FirstOrDefault(t => t.Name == order.OrderType?.Name)?.Id ?? PluginHelpers.DefaultOrderTypes,
                 Payments = order.Payments.Select(p => new TransactionPayment
                 {

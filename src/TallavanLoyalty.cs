@@ -385,7 +385,7 @@ namespace Resto.Front.Api.DalneNix
         /// ИТЕРАТОР ДЛЯ ПОЛУЧЕНИЯ ПОЛНОГО СПИСКА ГРУПП В СПИСКЕ ПРОДУКТОВ ИИКО
         /// </summary>
         /// <param name="productGroup"></param>
-        private IEnumerable<TallavanGroups> GetAndAddGroupsTreeAsString(IProductGroup productGroup)
+        private IEnumerable<TallavanGroups> GetAndAddGroupsTree(IProductGroup productGroup)
         {
             var products = PluginContext.Operations.TryGetChildProductsByProductGroup(productGroup);
             // The id here is always 0. The server-side group id comes only from the groups lookup,
@@ -422,7 +422,7 @@ namespace Resto.Front.Api.DalneNix
 
             // Иначе рекрсивно получим список групп продуктов
             foreach (var group in childGroups)
-                foreach (var iikoAction in GetAndAddGroupsTreeAsString(group))
+                foreach (var iikoAction in GetAndAddGroupsTree(group))
                     yield return iikoAction;
         }
 
@@ -452,7 +452,7 @@ namespace Resto.Front.Api.DalneNix
                         // are uploaded here. This happens before the first-level group is looked
                         // up and before the top-level products below are sent.
                         groupsTreeList.AddRange(
-                            GetAndAddGroupsTreeAsString(category)
+                            GetAndAddGroupsTree(category)
                         );
                     }
 
@@ -647,7 +647,7 @@ namespace Resto.Front.Api.DalneNix
             {
                 PluginContext.Operations.TryEditCurrentOrder(order =>
                 {
-                    var client = MenuHelper.GetCustomerIdFromOrder(order.Item1);
+                    var client = MenuHelper.GetClientFromOrder(order.Item1);
 
                     if (client != null)
                     {

@@ -29,7 +29,7 @@ namespace Resto.Front.Api.DalneNix {
 	{
 		private readonly object lockQueue = new object();
 		private RestClient restClient;
-		private DateTime TimeExperied;
+		private DateTime TokenExpires;
 		private JwtAuthenticator jwtAuthenticator;
 		private string Token;
 		public string LocationID;
@@ -513,7 +513,7 @@ namespace Resto.Front.Api.DalneNix {
 			else
 			{
 				// The expiry is kept in UTC, matching the UTC comparison in DirectRequest.
-				TimeExperied = Data.Expires.UtcDateTime;
+				TokenExpires = Data.Expires.UtcDateTime;
 				if (!string.IsNullOrEmpty(Data?.AccessToken ?? string.Empty))
 				{
 					jwtAuthenticator.SetBearerToken(Data.AccessToken);
@@ -540,14 +540,14 @@ namespace Resto.Front.Api.DalneNix {
 			// without sending anything.
 			if (!isLogin) // Если вошли не в функции авторизации/обновления доступа
 			{
-				if (TimeExperied < DateTimeOffset.Now.AddMinutes(5).UtcDateTime)
+				if (TokenExpires < DateTimeOffset.Now.AddMinutes(5).UtcDateTime)
 					// если истекло или истечёт в ближайшие 5 минут
 				{
 					if (!this.Login(isLogin: true)) return default(T2); //авторизуемся/обновляем доступ
 				}
 			}
 
-			PluginContext.Log.Info($"Token will expire : {TimeExperied.ToLocalTime()}");
+			PluginContext.Log.Info($"Token will expire : {TokenExpires.ToLocalTime()}");
 
 			T2 Result = default(T2);
 
@@ -618,7 +618,7 @@ namespace Resto.Front.Api.DalneNix {
 		{
 			// Resetting the expiry forces the next request made through this instance to log in
 			// again first.
-			this.TimeExperied = DateTime.MinValue;
+			this.TokenExpires = DateTime.MinValue;
 			this.Token = string.Empty;
 			// Reconnect starts a new queue sender.
 			this.sendQueueTimer?.Dispose();

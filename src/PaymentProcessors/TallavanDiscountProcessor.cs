@@ -114,7 +114,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                 if (responseObj != null && responseObj.Response == true)
                 {
                     // Marking the voucher redeemed is what lets ReturnPayment pick it up later.
-                    PluginHelpers.TallavanStorage.MarkAsReedem(order.Id, voucherItem.Voucher);
+                    PluginHelpers.TallavanStorage.MarkAsRedeemed(order.Id, voucherItem.Voucher);
                     PluginContext.Log.Info(string.Format("TallavanDiscountProcessor.Pay :: Order : {0} voucher {1} paid.", order.Id, voucherItem.Voucher));
                 }
                 else

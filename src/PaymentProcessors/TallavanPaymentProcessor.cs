@@ -104,7 +104,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         public override void OnPaymentAdded(IOrder order, IPaymentItem paymentItem, IUser cashier, IOperationService operationService, IReceiptPrinter printer, IViewManager viewManager, IPaymentDataContext context)
         {
             var data = context.GetCustomData<PointsPay>();
-            var client = order.GetCustomerIdFromOrder();
+            var client = order.GetClientFromOrder();
             if (data == null || client == null)
             {
                 operationService.DeletePaymentItem(paymentItem, operationService.GetOrderById(order.Id), operationService.GetCredentials());
@@ -151,7 +151,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         /// </summary>
         private void CancelReservation(IOrder order)
         {
-            var client = order.GetCustomerIdFromOrder();
+            var client = order.GetClientFromOrder();
             var code = client == null ? 0 : order.GetPointsReservationCodeFromOrder(client.CustomerId);
             if (code <= 0)
             {

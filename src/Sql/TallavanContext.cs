@@ -57,7 +57,7 @@ namespace Resto.Front.Api.DalneNix.Sql
         /// <summary>
         /// The member attached to the order, or null.
         /// </summary>
-        public Clients GetCustomerId(Guid orderId)
+        public Clients GetClient(Guid orderId)
         {
             return Clients.FirstOrDefault(c => c.OrderId == orderId);
         }
@@ -127,7 +127,7 @@ namespace Resto.Front.Api.DalneNix.Sql
             SubmitChanges();
         }
 
-        public void MarkAsReedem(Guid orderId, string voucherCode)
+        public void MarkAsRedeemed(Guid orderId, string voucherCode)
         {
             foreach (var voucher in Vouchers.Where(v => v.OrderId == orderId && v.Voucher == voucherCode))
             {

@@ -13,7 +13,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             InitializeComponent();
 
             // New stays the result if the window is closed without pressing any button.
-            WindowState = EnumWindowState.New;
+            WindowStateLocal = EnumWindowState.New;
 
             // Определение текущей культуры
             var hostTerminalSettings = PluginContext.Operations.GetHostTerminalSettings();
@@ -37,7 +37,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     break;
                 case EnumConfirmWindowDialog.OkCancel:
                     btnOther.Visibility = Visibility.Hidden;
-                    // Relabels the Yes and No buttons, so pressing Cancel still sets WindowState
+                    // Relabels the Yes and No buttons, so pressing Cancel still sets WindowStateLocal
                     // to No, not Cancel.
                     btnYes.Content = EnumConfirmWindowDialog.Ok.GetEnumMemberValue();
                     btnNo.Content = EnumConfirmWindowDialog.Cancel.GetEnumMemberValue();
@@ -52,21 +52,21 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 case EnumConfirmWindowDialog.Cancel:
                     btnYes.Visibility = Visibility.Hidden;
                     btnNo.Visibility = Visibility.Hidden;
-                    // Single button: it sets WindowState to Cancel whether labelled Ok or left as
+                    // Single button: it sets WindowStateLocal to Cancel whether labelled Ok or left as
                     // Cancel.
                     if (dialog == EnumConfirmWindowDialog.Ok) btnOther.Content = EnumConfirmWindowDialog.Ok.GetEnumMemberValue();
                     break;
             }
         }
 
-        public ConfirmWindow(EnumConfirmWindowDialog dialog, ApiBasketRedeemBenefitResponse result1) : this(dialog)
+        public ConfirmWindow(EnumConfirmWindowDialog dialog, ApiBasketRedeemBenefitResponse redeemResponse) : this(dialog)
         {
-            Result1 = result1;
+            this.redeemResponse = redeemResponse;
         }
 
-        public ConfirmWindow(EnumConfirmWindowDialog dialog, ApiVoucherGetResponse result) : this(dialog)
+        public ConfirmWindow(EnumConfirmWindowDialog dialog, ApiVoucherGetResponse voucherResponse) : this(dialog)
         {
-            Result = result;
+            this.voucherResponse = voucherResponse;
         }
         #endregion
 
@@ -84,13 +84,13 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
 
         #region Private fields
 
-        private ApiBasketRedeemBenefitResponse Result1;
-        private ApiVoucherGetResponse Result;
+        private ApiBasketRedeemBenefitResponse redeemResponse;
+        private ApiVoucherGetResponse voucherResponse;
 
         /// <summary>
         /// Result read by the caller after the dialog closes.
         /// </summary>
-        public EnumWindowState WindowState;
+        public EnumWindowState WindowStateLocal;
 
         #endregion
 
@@ -98,19 +98,19 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
 
         private void btnYes_Click(object sender, RoutedEventArgs e)
         {
-            WindowState = EnumWindowState.Yes;
+            WindowStateLocal = EnumWindowState.Yes;
             Close();
         }
 
         private void btnOther_Click(object sender, RoutedEventArgs e)
         {
-            WindowState = EnumWindowState.Cancel;
+            WindowStateLocal = EnumWindowState.Cancel;
             Close();
         }
 
         private void btnNo_Click(object sender, RoutedEventArgs e)
         {
-            WindowState = EnumWindowState.No;
+            WindowStateLocal = EnumWindowState.No;
             Close();
         }
 

@@ -194,7 +194,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     delEmpl.ShowDialog();
                     // Removal happens only on an explicit Yes; closing the dialog any other way
                     // keeps the voucher.
-                    if (delEmpl.WindowState == EnumWindowState.Yes) 
+                    if (delEmpl.WindowStateLocal == EnumWindowState.Yes) 
                         WindowHelpers.RemoveVoucher(order.Id, button.Tag.ToString(), uploader, os, stpVoucherList, voucher);
                 }
             };

@@ -510,7 +510,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                         Header = global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_Warning, Message = string.Format(global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_AreYouSureToDeleteVoucher0, result.Voucher.VoucherCode)
                     };
                     dialog.ShowDialog();
-                    if (dialog.WindowState == EnumWindowState.Yes)
+                    if (dialog.WindowStateLocal == EnumWindowState.Yes)
                     {
                         WindowHelpers.RemoveVoucher(order.Id, sendBtn.Tag.ToString(), uploader, os, stpVoucherList, voucher);
                         // Removal changes the unpaid sum, so the cap is refreshed.

@@ -188,7 +188,7 @@ namespace Resto.Front.Api.DalneNix.Tests
 
             Assert.Empty(Storage.GetAllVouchersInOrder(order.Id));
             Assert.Empty(Storage.GetGiftCardsInOrder(order.Id));
-            Assert.Null(Storage.GetCustomerId(order.Id));
+            Assert.Null(Storage.GetClient(order.Id));
         }
 
         [Fact]

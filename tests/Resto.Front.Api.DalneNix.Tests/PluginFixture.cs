@@ -65,7 +65,7 @@ namespace Resto.Front.Api.DalneNix.Tests
         /// Lets the uploader's token run out, so that its next call logs in first.
         /// </summary>
         public void ExpireToken() =>
-            typeof(TallavanUploader).GetField("TimeExperied", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Uploader, DateTime.MinValue);
+            typeof(TallavanUploader).GetField("TokenExpires", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(Uploader, DateTime.MinValue);
 
         /// <summary>
         /// One pass of the uploader's queue sender, as its timer runs it.

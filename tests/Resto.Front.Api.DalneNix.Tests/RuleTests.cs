@@ -188,7 +188,7 @@ namespace Resto.Front.Api.DalneNix.Tests
             var burger = order.Items.First();
             Host.AddDiscount(order, "Service charge", -1.5m, new Dictionary<Guid, decimal> { { burger.Id, -1.5m } });
             Assert.False(order.GetOtherDiscounts());
-            var (byItem, total) = order.GetSeviceChargeSum();
+            var (byItem, total) = order.GetServiceChargeSum();
             Assert.Equal(1.5m, total);
             Assert.Equal(1.5m, byItem[burger.Id]);
 
@@ -204,7 +204,7 @@ namespace Resto.Front.Api.DalneNix.Tests
 
             Host.AddDiscount(order, "Happy hour", 2m);
             Assert.True(order.GetOtherDiscounts());
-            Assert.Null(f.NewOrder().GetSeviceChargeSum().Item2);
+            Assert.Null(f.NewOrder().GetServiceChargeSum().Item2);
         }
 
         [Fact]
