@@ -208,13 +208,13 @@ namespace Resto.Front.Api.DalneNix {
 			var result = 0L;
 			var requestData = new ApiContactGetContactIDsByRequest(enumTallavanCommand, searchFieldName, searchText);
 
-			var Data = this.DirectRequest<ApiContactGetContactIDsByRequest, ApiContactGetContactIDsByResponse>(requestData);
+			var response = this.DirectRequest<ApiContactGetContactIDsByRequest, ApiContactGetContactIDsByResponse>(requestData);
 
-			if (Data != null && Data.Response)
+			if (response != null && response.Response)
 			{
 				// Uses the first contact ID in the list. It returns 0 when the call fails,
 				// Response is false, or the list is null or empty.
-				result = Data.CtcIDs?.FirstOrDefault()?.CtcId ?? 0;
+				result = response.CtcIDs?.FirstOrDefault()?.CtcId ?? 0;
 			}
 
 			PluginContext.Log.Debug("Uploader.GetContactBy :: finished.");
@@ -246,13 +246,13 @@ namespace Resto.Front.Api.DalneNix {
 			var result = 0L;
 			var requestData = new ApiContactGetContactIDsByRequest(enumTallavanCommand, searchFieldName, searchText);
 
-			var Data = this.DirectRequest<ApiContactGetContactIDsByRequest, ApiContactGetContactIDsByResponse>(requestData);
+			var response = this.DirectRequest<ApiContactGetContactIDsByRequest, ApiContactGetContactIDsByResponse>(requestData);
 
-			if ((Data != null) && Data.Response)
+			if ((response != null) && response.Response)
 			{
 				// Unlike GetContactBy, this reads the single CtcID field of the response, not the
 				// CtcIDs list.
-				result = Data.CtcID;
+				result = response.CtcID;
 			}
 
 			PluginContext.Log.Debug("Uploader.FindMemberNumber :: finished.");
@@ -361,10 +361,10 @@ namespace Resto.Front.Api.DalneNix {
 			return result;
 		}
 
-		public ApiVoucherGetResponse VoucherGet(string voucherGet)
+		public ApiVoucherGetResponse VoucherGet(string voucherCode)
 		{
 			PluginContext.Log.Debug("Uploader.VoucherGet :: started.");
-			var request = new ApiVoucherGetRequest(voucherGet);
+			var request = new ApiVoucherGetRequest(voucherCode);
 			var response = this.DirectRequest<ApiVoucherGetRequest, ApiVoucherGetResponse>(request);
 
 			PluginContext.Log.Debug("Uploader.VoucherGet :: finished.");
@@ -389,17 +389,17 @@ namespace Resto.Front.Api.DalneNix {
 
 		public List<ListProductGroup> GetProductGroups(ApiProductGetProductGroupsRequest apiProductGetProductGroupsRequest)
 		{
-			var productGetProductGroupsRequest = this.DirectRequest<ApiProductGetProductGroupsRequest, ApiProductGetProductGroupsResponse>(apiProductGetProductGroupsRequest);
+			var response = this.DirectRequest<ApiProductGetProductGroupsRequest, ApiProductGetProductGroupsResponse>(apiProductGetProductGroupsRequest);
 
-			if (productGetProductGroupsRequest != null)
+			if (response != null)
 			{
-				if (productGetProductGroupsRequest.Response)
+				if (response.Response)
 				{
 					// Returns null both on failure and on an empty group list. Callers cannot tell
 					// these two cases apart.
-					if (productGetProductGroupsRequest.ListProductGroup != null && productGetProductGroupsRequest.ListProductGroup.Any())
+					if (response.ListProductGroup != null && response.ListProductGroup.Any())
 					{
-						return productGetProductGroupsRequest.ListProductGroup;
+						return response.ListProductGroup;
 					}
 				}
 			}
@@ -419,7 +419,7 @@ namespace Resto.Front.Api.DalneNix {
 			if (data != null)
 			{
 				result = data.Response;
-				// Data.Error is converted with ToString before the check, so Error must be
+				// data.Error is converted with ToString before the check, so Error must be
 				// non-null. The error is logged, but the result still comes from Response alone.
 				if (!string.IsNullOrEmpty(data.Error.ToString()))
 				{
@@ -462,14 +462,14 @@ namespace Resto.Front.Api.DalneNix {
 
 		private bool GetLocationId()
 		{
-			bool Result = false;
+			bool result = false;
 
 			PluginContext.Log.Info("Uploader.GetLocationId :: started");
-			var Data = this.DirectRequest<ApiLocationGetRequest, ApiLocationGetResponse>(new ApiLocationGetRequest());
+			var response = this.DirectRequest<ApiLocationGetRequest, ApiLocationGetResponse>(new ApiLocationGetRequest());
 
-			if (Data != null)
+			if (response != null)
 			{
-				if (!Data.Response)
+				if (!response.Response)
 				{
 					return false;
 				}
@@ -477,11 +477,11 @@ namespace Resto.Front.Api.DalneNix {
 				// Takes the first location whose name matches Settings.LocationName exactly and
 				// case-sensitively. If none matches, LocationID is null and the connection counts
 				// as failed.
-				this.LocationID = Data.Locations.FirstOrDefault(l => l.LocationName.Equals(Settings.Default.LocationName))?.LocationId;
+				this.LocationID = response.Locations.FirstOrDefault(l => l.LocationName.Equals(Settings.Default.LocationName))?.LocationId;
 
 				if (!string.IsNullOrEmpty(this.LocationID))
 				{
-					Result = true;
+					result = true;
 				}
 			}
 			else
@@ -490,38 +490,38 @@ namespace Resto.Front.Api.DalneNix {
 			}
 
 			PluginContext.Log.Info($"Uploader.GetLocationId :: LocationId = {LocationID}");
-			return Result;
+			return result;
 		}
 
 		public bool Login(bool isLogin = true)
 		{
 			PluginContext.Log.Info("Login started.");
-			var Result = false;
+			var result = false;
 			var requestData = new AccessTokenRequest();
-			var Data = DirectRequest<AccessTokenRequest, AccessTokenResponse>(requestData, isLogin);
+			var response = DirectRequest<AccessTokenRequest, AccessTokenResponse>(requestData, isLogin);
 
-			if (Data == null)
+			if (response == null)
 			{
 				PluginContext.Operations.AddErrorMessage(Resources.Language.TallavanUploader_Login_NoConnection, PluginHelpers.FrontName, TimeSpan.FromSeconds(40));
 			}
-			else if (!string.IsNullOrEmpty(Data?.ErrorDescription))
+			else if (!string.IsNullOrEmpty(response?.ErrorDescription))
 			{
 				// A non-empty ErrorDescription means the host refused the credentials. The message
 				// is shown to the user and no token is set.
-				PluginContext.Operations.AddErrorMessage(Data.ErrorDescription, PluginHelpers.FrontName, TimeSpan.FromSeconds(40));
+				PluginContext.Operations.AddErrorMessage(response.ErrorDescription, PluginHelpers.FrontName, TimeSpan.FromSeconds(40));
 			}
 			else
 			{
 				// The expiry is kept in UTC, matching the UTC comparison in DirectRequest.
-				TokenExpires = Data.Expires.UtcDateTime;
-				if (!string.IsNullOrEmpty(Data?.AccessToken ?? string.Empty))
+				TokenExpires = response.Expires.UtcDateTime;
+				if (!string.IsNullOrEmpty(response?.AccessToken ?? string.Empty))
 				{
-					jwtAuthenticator.SetBearerToken(Data.AccessToken);
-					Result = true;
+					jwtAuthenticator.SetBearerToken(response.AccessToken);
+					result = true;
 				}
 			}
 			PluginContext.Log.Info("Login finished.");
-			return Result;
+			return result;
 		}
 
 		/// <summary>
@@ -549,7 +549,7 @@ namespace Resto.Front.Api.DalneNix {
 
 			PluginContext.Log.Info($"Token will expire : {TokenExpires.ToLocalTime()}");
 
-			T2 Result = default(T2);
+			T2 result = default(T2);
 
 			// This loop makes up to TriedCount attempts and leaves as soon as one response
 			// deserializes to a non-null object. A TriedCount of 0 or 1 still gives exactly one
@@ -579,11 +579,11 @@ namespace Resto.Front.Api.DalneNix {
 					{
 						PluginContext.Log.Debug(response.Content);
 					}
-					Result = JsonConvert.DeserializeObject<T2>(response.Content);
+					result = JsonConvert.DeserializeObject<T2>(response.Content);
 
 					// A null result, for example from empty content, is treated like any other
 					// failure so that it also gets retried.
-					if (Result == null) throw new Exception("Bad response from host.");
+					if (result == null) throw new Exception("Bad response from host.");
 
 					break;
 				}
@@ -592,15 +592,15 @@ namespace Resto.Front.Api.DalneNix {
 					PluginContext.Log.Error("DirectRequest :: JsonException.", jsonException);
 					// When the answer cannot be read the caller gets a new T2 with Response = false
 					// and Error set, not null. So T2 needs a public parameterless constructor.
-					Result = (T2)Activator.CreateInstance(typeof(T2));
-					Result.TrySetProperty("Error", jsonException.Message);
-					Result.TrySetProperty("Response", false);
+					result = (T2)Activator.CreateInstance(typeof(T2));
+					result.TrySetProperty("Error", jsonException.Message);
+					result.TrySetProperty("Response", false);
 				}
 				catch (Exception e)
 				{
 					// No answer at all: the caller gets null.
 					PluginContext.Log.Error("DirectRequest :: Exception.", e);
-					Result = default(T2);
+					result = default(T2);
 				}
 
 				if (i >= Settings.Default.TriedCount) break;
@@ -611,7 +611,7 @@ namespace Resto.Front.Api.DalneNix {
 			}
 
 			PluginContext.Log.Info("DirectRequest :: Operation completed.");
-			return Result;
+			return result;
 		}
 
 		public void Dispose()
