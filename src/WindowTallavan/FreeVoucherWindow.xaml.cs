@@ -51,9 +51,9 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
         public FreeVoucherWindow()
         {
             this.InitializeComponent();
-            var ops = PluginContext.Operations.GetHostTerminalSettings();
-            Thread.CurrentThread.CurrentCulture = ops.Culture;
-            Thread.CurrentThread.CurrentUICulture = ops.UICulture;
+            var hostTerminalSettings = PluginContext.Operations.GetHostTerminalSettings();
+            Thread.CurrentThread.CurrentCulture = hostTerminalSettings.Culture;
+            Thread.CurrentThread.CurrentUICulture = hostTerminalSettings.UICulture;
         }
         public FreeVoucherWindow(TallavanUploader _uploader, IOrder _order, IOperationService _os, IViewManager _vm, bool _isFree = true)
             : this()
@@ -80,11 +80,11 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             if (Settings.Default.VouchersLimit > 0)
             {
                 // если количество уже зарегистрированных ваучеров >= разрешенному количеству - выводим ошибку
-                var getAllVouchers = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
+                var orderVouchers = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
                 // The limit counts every voucher stored for the order, including ones bound to
                 // clients that this window does not list, so the cap can be reached while the list
                 // looks short. A limit of zero or less disables the check.
-                if (getAllVouchers != null && getAllVouchers.Count() >= Settings.Default.VouchersLimit)
+                if (orderVouchers != null && orderVouchers.Count() >= Settings.Default.VouchersLimit)
                 {
                     new ConfirmWindow(EnumConfirmWindowDialog.Ok) { Message = String.Format(global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_NoMoreVouchersInOneOrder, Settings.Default.VouchersLimit), Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error }.ShowDialog();
                     return;
@@ -186,15 +186,15 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 // A button without a Tag has nothing to remove, so clicking it does nothing.
                 if (button.Tag != null)
                 {
-                    var delEmpl = new ConfirmWindow(EnumConfirmWindowDialog.YesNo)
+                    var confirmDelete = new ConfirmWindow(EnumConfirmWindowDialog.YesNo)
                     {
                         Header = global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_Warning,
                         Message = String.Format(global::Resto.Front.Api.DalneNix.Resources.Language.AddToStackPanel_AreYouSureToDeleteVoucher0, result.Voucher.VoucherCode),
                     };
-                    delEmpl.ShowDialog();
+                    confirmDelete.ShowDialog();
                     // Removal happens only on an explicit Yes; closing the dialog any other way
                     // keeps the voucher.
-                    if (delEmpl.WindowStateLocal == EnumWindowState.Yes) 
+                    if (confirmDelete.WindowStateLocal == EnumWindowState.Yes) 
                         WindowHelpers.RemoveVoucher(order.Id, button.Tag.ToString(), uploader, os, stpVoucherList, voucher);
                 }
             };
@@ -206,16 +206,16 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
 
         private void FreeVoucherWindow_OnLoaded(object sender, RoutedEventArgs e)
         {
-            var getAllVouchers = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
-            if (getAllVouchers != null)
+            var vouchers = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
+            if (vouchers != null)
             {
                 //рисуем только свободные ваучеры
-                foreach (var cl in getAllVouchers.Where(cl => cl.Clients == null))
+                foreach (var voucher in vouchers.Where(v => v.Clients == null))
                 {
                     // VoucherData holds the UTF-8 JSON of the original lookup response, rebuilt
                     // here to recreate the button exactly as when it was added.
-                    var result = JsonConvert.DeserializeObject<ApiVoucherGetResponse>(System.Text.Encoding.UTF8.GetString(cl.VoucherData.ToArray()));
-                    AddToStackPanel(result, cl.VoucherSum, cl.RedemptionID);
+                    var result = JsonConvert.DeserializeObject<ApiVoucherGetResponse>(System.Text.Encoding.UTF8.GetString(voucher.VoucherData.ToArray()));
+                    AddToStackPanel(result, voucher.VoucherSum, voucher.RedemptionID);
                 }
             }
         }

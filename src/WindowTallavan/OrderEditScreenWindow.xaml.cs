@@ -58,9 +58,9 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
         private bool afterComma = false;
 
         /// <summary>
-        /// Count of fraction digits typed so far, not a culture setting. It resets on CLEAR.
+        /// Count of fraction digits typed so far. It resets on CLEAR.
         /// </summary>
-        private int CurrencyDecimalDigits = 0;
+        private int fractionDigits = 0;
 
         private int maxLength = 19;
         /// <summary>
@@ -79,7 +79,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             WindowStateLocal = EnumWindowState.New;
             IsPayment = false;
             afterComma = false;
-            CurrencyDecimalDigits = 0;
+            fractionDigits = 0;
 
             var hostTerminalSettings = PluginContext.Operations.GetHostTerminalSettings();
 
@@ -244,8 +244,8 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
         /// </summary>
         private void button_Click(object sender, RoutedEventArgs e)
         {
-            var bnt = sender as Button;
-            switch (bnt.CommandParameter.ToString())
+            var button = sender as Button;
+            switch (button.CommandParameter.ToString())
             {
                 case "ESC":
                     Close();
@@ -255,7 +255,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     // clears fraction state.
                     Result = "0" + CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator + new string('0', CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalDigits);
                     afterComma = false;
-                    CurrencyDecimalDigits = 0;
+                    fractionDigits = 0;
                     break;
                 case "RETURN":
                     Close();
@@ -273,13 +273,13 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     // Text is capped at maxLength characters.
                     if (Result.Length < maxLength)
                     {
-                        var button_char = bnt.Content.ToString();
+                        var digit = button.Content.ToString();
                         var result = Result;
                         int indexOfDecimalSeparator = Result.IndexOf(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator);
                         if (afterComma)
                         {
                             // Fraction digits are limited to the culture's NumberDecimalDigits.
-                            if (CurrencyDecimalDigits >= CultureInfo.CurrentCulture.NumberFormat.NumberDecimalDigits)
+                            if (fractionDigits >= CultureInfo.CurrentCulture.NumberFormat.NumberDecimalDigits)
                             {
                                 break;
                             }
@@ -287,23 +287,23 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                             // Each accepted fraction digit raises the count. The count sets how
                             // many trailing characters shift before the new digit takes the last
                             // position.
-                            if (CurrencyDecimalDigits > 0)
+                            if (fractionDigits > 0)
                             {
-                                var fraction = result.Substring(result.Length - CurrencyDecimalDigits, CurrencyDecimalDigits);
-                                result = result.ReplaceAt(result.Length - 1 - CurrencyDecimalDigits, CurrencyDecimalDigits, fraction);
+                                var fraction = result.Substring(result.Length - fractionDigits, fractionDigits);
+                                result = result.ReplaceAt(result.Length - 1 - fractionDigits, fractionDigits, fraction);
                             }
-                            result = result.ReplaceAt(result.Length - 1, 1, button_char);                                                        
+                            result = result.ReplaceAt(result.Length - 1, 1, digit);                                                        
 
-                            decimal outTest;
-                            if (decimal.TryParse(result, out outTest))
+                            decimal value;
+                            if (decimal.TryParse(result, out value))
                             {
                                 // A digit that would push the amount over the unpaid sum is
                                 // dropped without notice.
-                                if (outTest <= max)
+                                if (value <= max)
                                 {
                                     Result = result;
 
-                                    CurrencyDecimalDigits++;
+                                    fractionDigits++;
                                 }
                             }
                         }
@@ -320,11 +320,11 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                             // appended to.
                             if (indexOfDecimalSeparator < 0)
                                 indexOfDecimalSeparator = result.Length;
-                            result = result.Insert(indexOfDecimalSeparator, button_char);
-                            decimal outTest;
-                            if (decimal.TryParse(result, out outTest))
+                            result = result.Insert(indexOfDecimalSeparator, digit);
+                            decimal value;
+                            if (decimal.TryParse(result, out value))
                             {
-                                if (outTest <= max)
+                                if (value <= max)
                                 {
                                     Result = result;
                                 }
@@ -362,15 +362,15 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 return;
             }
 
-            var listDepositInOrder = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
-            if (listDepositInOrder == null)
+            var vouchersInOrder = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id);
+            if (vouchersInOrder == null)
                 return;
             // Only this member's vouchers are shown. Entries without a client are skipped.
-            foreach (var item in listDepositInOrder.Where(cl => cl.Clients != null && cl.Clients.CustomerId == apiLoyaltyGetCustomerDetailsResponse.CustomerId))
+            foreach (var item in vouchersInOrder.Where(cl => cl.Clients != null && cl.Clients.CustomerId == apiLoyaltyGetCustomerDetailsResponse.CustomerId))
             {
                 // Stored voucher data is the UTF-8 JSON of the lookup response.
-                var apiConfirmResponse = JsonConvert.DeserializeObject<ApiVoucherGetResponse>(System.Text.Encoding.UTF8.GetString(item.VoucherData.ToArray()));
-                AddToStackPanel(apiConfirmResponse, item.VoucherSum, item.RedemptionID);
+                var voucherResponse = JsonConvert.DeserializeObject<ApiVoucherGetResponse>(System.Text.Encoding.UTF8.GetString(item.VoucherData.ToArray()));
+                AddToStackPanel(voucherResponse, item.VoucherSum, item.RedemptionID);
             }
         }
 
@@ -415,31 +415,31 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                 return;
             }
 
-            ApiVoucherGetResponse apiConfirmResponse = uploader.VoucherGet(resultVoucher);
+            ApiVoucherGetResponse voucherResponse = uploader.VoucherGet(resultVoucher);
             // Accepted only with a positive response and an empty redemption error list.
-            if (apiConfirmResponse != null && apiConfirmResponse.Response && !apiConfirmResponse.Redemptionerrors.Any())
+            if (voucherResponse != null && voucherResponse.Response && !voucherResponse.Redemptionerrors.Any())
             {
-                if (apiConfirmResponse.Voucher.CtcId == apiLoyaltyGetCustomerDetailsResponse.CustomerId)
+                if (voucherResponse.Voucher.CtcId == apiLoyaltyGetCustomerDetailsResponse.CustomerId)
                 {
                     // The store-only path keeps no sum or redemption id. The redeem path stores
                     // both from the basket answer.
                     if (Calling == EnumScreenType.OrderEditScreen)
                     {
-                        AddToStackPanel(apiConfirmResponse, null, null);
-                        PluginHelpers.TallavanStorage.AddCustomerVoucher(order.Id, apiLoyaltyGetCustomerDetailsResponse, apiConfirmResponse.Voucher.VoucherCode, apiConfirmResponse, null);
+                        AddToStackPanel(voucherResponse, null, null);
+                        PluginHelpers.TallavanStorage.AddCustomerVoucher(order.Id, apiLoyaltyGetCustomerDetailsResponse, voucherResponse.Voucher.VoucherCode, voucherResponse, null);
                     }
                     else
                     {
-                        var request = PluginHelpers.PrepareBasket(order.Id, resultVoucher, apiConfirmResponse.Voucher.CtcId, uploader.LocationID);
+                        var request = PluginHelpers.PrepareBasket(order.Id, resultVoucher, voucherResponse.Voucher.CtcId, uploader.LocationID);
                         var redeemAnswer = uploader.PostBasketRedeemBenefit(request);
                         if (redeemAnswer != null && redeemAnswer.Response)
                         {
-                            AddToStackPanel(apiConfirmResponse, redeemAnswer.DiscountItem.DiscountAmount, redeemAnswer.DiscountItem.RedemptionId);
-                            PluginHelpers.TallavanStorage.AddCustomerVoucher(order.Id, apiLoyaltyGetCustomerDetailsResponse, apiConfirmResponse.Voucher.VoucherCode, apiConfirmResponse, redeemAnswer);
+                            AddToStackPanel(voucherResponse, redeemAnswer.DiscountItem.DiscountAmount, redeemAnswer.DiscountItem.RedemptionId);
+                            PluginHelpers.TallavanStorage.AddCustomerVoucher(order.Id, apiLoyaltyGetCustomerDetailsResponse, voucherResponse.Voucher.VoucherCode, voucherResponse, redeemAnswer);
                         }
                         else
                         {
-                            var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, apiConfirmResponse)
+                            var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, voucherResponse)
                             {
                                 Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
                                 Message = string.Join(", ", redeemAnswer?.Error ?? new List<string>() { global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_UnknownError })
@@ -453,7 +453,7 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
                     // Tallavan will lose money on this, if we will allow to switch clients during operation
                     // Redeem operation from one client does not mean client can exchange money among others
 
-                    var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, apiConfirmResponse)
+                    var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, voucherResponse)
                     {
                         Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
                         Message = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_CanAddedJustClientVouchers
@@ -463,25 +463,25 @@ namespace Resto.Front.Api.DalneNix.WindowTallavan
             }
             else
             {
-                string test = string.Empty;
-                if (apiConfirmResponse?.Redemptionerrors?.Any() == true)
+                string errorMessage = string.Empty;
+                if (voucherResponse?.Redemptionerrors?.Any() == true)
                 {
-                    test += string.Join(", ", apiConfirmResponse.Redemptionerrors);
+                    errorMessage += string.Join(", ", voucherResponse.Redemptionerrors);
                 }
                 // "Not found" is added only when there is no Error and the redemption list is
                 // present but empty.
-                if (apiConfirmResponse?.Error == null && apiConfirmResponse?.Redemptionerrors?.Any() == false)
+                if (voucherResponse?.Error == null && voucherResponse?.Redemptionerrors?.Any() == false)
                 {
-                    test += global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherNotFound;
+                    errorMessage += global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_VoucherNotFound;
                 }
-                if (apiConfirmResponse?.Error != null)
+                if (voucherResponse?.Error != null)
                 {
-                    test += string.Join(", ", apiConfirmResponse.Error);
+                    errorMessage += string.Join(", ", voucherResponse.Error);
                 }
-                var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, apiConfirmResponse)
+                var dialog = new ConfirmWindow(EnumConfirmWindowDialog.Ok, voucherResponse)
                 {
                     Header = global::Resto.Front.Api.DalneNix.Resources.Language.BtnAdd_OnClick_Error,
-                    Message = test
+                    Message = errorMessage
                 };
 
                 dialog.ShowDialog();
