@@ -94,12 +94,12 @@ namespace Resto.Front.Api.DalneNix
 
 
         // Debug команда
-        public static void Debug(this ILog log, object data, [CallerMemberName] string ClassName = "", [CallerLineNumber] long LineNumber = 0, [CallerFilePath] string filename = "")
+        public static void Debug(this ILog log, object data, [CallerMemberName] string memberName = "", [CallerLineNumber] long lineNumber = 0, [CallerFilePath] string filename = "")
         {
             // The object is serialized, then its tokens and passwords are masked before anything
             // reaches the log. Serialization runs even when DebugMode is off.
-            var str_dump = PrepareJson(JsonConvert.SerializeObject(data, jsonSerializerSettings));
-            Debug(log, $"{ClassName} (file:{Path.GetFileName(filename)} , line {LineNumber}) ::\n{str_dump}");
+            var dump = PrepareJson(JsonConvert.SerializeObject(data, jsonSerializerSettings));
+            Debug(log, $"{memberName} (file:{Path.GetFileName(filename)} , line {lineNumber}) ::\n{dump}");
         }
 
         /// <summary>

@@ -53,7 +53,7 @@ namespace Resto.Front.Api.DalneNix
             PluginContext.Log.Debug("OrderEditScreenWindow external screen started.");
             // The task only hands the dialog to the WPF dispatcher. ShowDialog therefore runs on
             // the UI thread, and Wait keeps the caller blocked until the window closes.
-            var chekThread = new Task(() =>
+            var windowTask = new Task(() =>
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -74,8 +74,8 @@ namespace Resto.Front.Api.DalneNix
                     }
                 });
             });
-            chekThread.Start();
-            chekThread.Wait();
+            windowTask.Start();
+            windowTask.Wait();
         }
 
         public static IOrder Refresh(this IOrder order, IOperationService os)
@@ -204,7 +204,7 @@ namespace Resto.Front.Api.DalneNix
             PluginContext.Log.Debug("OrderEditScreenWindow external screen started.");
             // The same dispatcher pattern as the voucher window. The member window must have
             // closed before its WindowStateLocal is read below.
-            var chekThread = new Task(() =>
+            var windowTask = new Task(() =>
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -226,8 +226,8 @@ namespace Resto.Front.Api.DalneNix
                     }
                 });
             });
-            chekThread.Start();
-            chekThread.Wait();
+            windowTask.Start();
+            windowTask.Wait();
             PluginContext.Log.Debug("OrderEditScreenWindow external screen finished.");
 
             // Only AddMember and DeleteMember change storage. Any other state leaves the order as
@@ -327,9 +327,9 @@ namespace Resto.Front.Api.DalneNix
             IReadOnlyList<IAppliedDiscountItem> orderDiscounts = order.AppliedDiscounts;
             // Returns true once any applied discount has a type name that is none of the
             // configured service-charge names. With no applied discounts the result is false.
-            foreach (var orderPoint in orderDiscounts)
+            foreach (var appliedDiscount in orderDiscounts)
             {
-                if (!Properties.Settings.Default.ServiceCharges.Contains(orderPoint.Discount.DiscountType.Name))
+                if (!Properties.Settings.Default.ServiceCharges.Contains(appliedDiscount.Discount.DiscountType.Name))
                 {
                     result = true;
                     break;
@@ -347,25 +347,25 @@ namespace Resto.Front.Api.DalneNix
             IReadOnlyList<IAppliedDiscountItem> orderDiscounts = order.AppliedDiscounts;
             Dictionary<Guid, decimal> serviceChargesByOrderItemId = new Dictionary<Guid, decimal>();
             decimal? serviceChargeSum = null;
-            List<IAppliedDiscountItem> disc = new List<IAppliedDiscountItem>();
+            List<IAppliedDiscountItem> serviceChargeDiscounts = new List<IAppliedDiscountItem>();
             foreach (var serviceCharge in Properties.Settings.Default.ServiceCharges)
             {
-                foreach (var orderPoint in orderDiscounts)
+                foreach (var appliedDiscount in orderDiscounts)
                 {
                     // Matching is by discount type name, exact and case-sensitive. A name listed
                     // twice in settings adds the same discount twice.
-                    if (orderPoint.Discount.DiscountType.Name.Equals(serviceCharge))
+                    if (appliedDiscount.Discount.DiscountType.Name.Equals(serviceCharge))
                     {
                         serviceChargeSum ??= 0;
-                        serviceChargeSum += orderPoint.DiscountSum;
-                        disc.Add(orderPoint);
+                        serviceChargeSum += appliedDiscount.DiscountSum;
+                        serviceChargeDiscounts.Add(appliedDiscount);
                     }
                 }
             }
 
-            if (disc.Any())
+            if (serviceChargeDiscounts.Any())
             {
-                foreach (IAppliedDiscountItem d in disc)
+                foreach (IAppliedDiscountItem d in serviceChargeDiscounts)
                 {
                     foreach (KeyValuePair<Guid, decimal> sc in d.DiscountSumByOrderItemId)
                     {

@@ -41,7 +41,7 @@ namespace Resto.Front.Api.DalneNix
         /// <summary>
         /// Label selector for the chooser popup: each menu entry shows its Name.
         /// </summary>
-        private readonly Func<PluginMenu, string> pluginMenu = item => item.Name;
+        private readonly Func<PluginMenu, string> pluginMenuName = item => item.Name;
         #endregion
 
         #region Инициализация плагина
@@ -102,9 +102,9 @@ namespace Resto.Front.Api.DalneNix
 
                 #region Подписки
 
-                subscriptions.Add(PluginContext.Notifications.CurrentCultureChanged.Subscribe(xc =>
+                subscriptions.Add(PluginContext.Notifications.CurrentCultureChanged.Subscribe(cultures =>
                     {
-                        ReinitializeCultureSubscribe(xc.Item1, xc.Item2);
+                        ReinitializeCultureSubscribe(cultures.Item1, cultures.Item2);
                     })
                 );
 
@@ -276,7 +276,7 @@ namespace Resto.Front.Api.DalneNix
                                              .TallavanLoyalty_AddButtonToOrderEditScreen_OrderHadIikoDiscountRemoveIt);
             }
             var selectedMenu = obj.Item3.ShowChooserPopup(Resources.Language.AddButtonToOrderEditScreen_DoAction,
-                PluginMenu.PluginOrderScreenMenu, pluginMenu, null, ButtonWidth.Narrow);
+                PluginMenu.PluginOrderScreenMenu, pluginMenuName, null, ButtonWidth.Narrow);
             // A default value means the chooser was closed without a selection.
             if (selectedMenu == default(PluginMenu))
             {
@@ -307,7 +307,7 @@ namespace Resto.Front.Api.DalneNix
             }
 
             var selectedMenu = obj.Item3.ShowChooserPopup(Resources.Language.AddButtonToOrderEditScreen_DoAction,
-                PluginMenu.PluginOrderScreenMenu, pluginMenu, null, ButtonWidth.Narrow);
+                PluginMenu.PluginOrderScreenMenu, pluginMenuName, null, ButtonWidth.Narrow);
             if (selectedMenu == default(PluginMenu))
             {
                 return;
@@ -422,8 +422,8 @@ namespace Resto.Front.Api.DalneNix
 
             // Иначе рекрсивно получим список групп продуктов
             foreach (var group in childGroups)
-                foreach (var iikoAction in GetAndAddGroupsTree(group))
-                    yield return iikoAction;
+                foreach (var subGroup in GetAndAddGroupsTree(group))
+                    yield return subGroup;
         }
 
         /// <summary>

@@ -30,9 +30,9 @@ namespace Resto.Front.Api.DalneNix
 
                     if (prop.PropertyType == typeof(List<string>))
                     {
-                        var lstring = (List<string>)instance;
-                        lstring.Add(value.ToString());
-                        prop.SetValue(obj, lstring, null);
+                        var list = (List<string>)instance;
+                        list.Add(value.ToString());
+                        prop.SetValue(obj, list, null);
                     }
 
                     return true;

@@ -58,7 +58,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         {
             // Goes false on any failed voucher, but the loop keeps running so every voucher still
             // gets a try.
-            bool flag = true;
+            bool allReturned = true;
 
             // Only redeemed vouchers are handled. orderId.Value throws when no order id is given.
             var vouchersList = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(orderId.Value).Where(r => r.Redeem);
@@ -77,11 +77,11 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                 else
                 {
                     PluginContext.Log.Error(string.Format("TallavanDiscountProcessor.ReturnPayment :: Order : {0} voucher {1} not returned.", orderId, voucherItem.Voucher));
-                    flag = false;
+                    allReturned = false;
                 }
             }
 
-            if (!flag)
+            if (!allReturned)
             {
                 if (viewManager.ShowYesNoPopup(name, Language.ReturnPayment_NotAllVouchersReturnedRepeat))
                 {
@@ -103,7 +103,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         public override void Pay(decimal sum, IOrder order, IPaymentItem paymentItem, Guid transactionId, IPointOfSale pointOfSale, IUser cashier, IOperationService operationService, IReceiptPrinter printer, IViewManager viewManager,
             IPaymentDataContext context)
         {
-            bool flag = true;
+            bool allPaid = true;
             // Only vouchers not yet redeemed are confirmed, so running Pay again skips the ones
             // that already went through.
             var vouchersList = PluginHelpers.TallavanStorage.GetAllVouchersInOrder(order.Id).Where(r => r.Redeem == false);
@@ -120,11 +120,11 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                 else
                 {
                     PluginContext.Log.Error(string.Format("TallavanDiscountProcessor.Pay :: Order : {0} voucher {1} not paid.", order.Id, voucherItem.Voucher));
-                    flag = false;
+                    allPaid = false;
                 }
             }
 
-            if (!flag)
+            if (!allPaid)
             {
                 if (viewManager.ShowYesNoPopup(name, Language.Pay_NotAllVouchersRedeemRepeat))
                 {

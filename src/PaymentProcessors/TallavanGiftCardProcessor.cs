@@ -100,7 +100,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                 throw new PaymentActionFailedException(responseObj.Error);
             }
 
-            context.SetInfoForReports(dataToWithdrawal.CardNumber, "Tallavan GiftCard");
+            context.SetInfoForReports(dataToWithdrawal.CardNumber, name);
             // Replaces the custom data so it now also holds the charged sum; Balance is copied
             // over unchanged.
             context.SetCustomData(new GiftCardPay() { CardNumber = dataToWithdrawal.CardNumber, Sum = sum, Balance = dataToWithdrawal.Balance });
@@ -120,37 +120,37 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                 throw new PaymentActionFailedException(Language.OnPaymentAdded_OperationFailedNoDataToReturn);
             }
 
-            var gc = uploader.GetGiftCard(dataFromWithdrawal.CardNumber);
-            if (gc == null || !gc.Response)
+            var giftCard = uploader.GetGiftCard(dataFromWithdrawal.CardNumber);
+            if (giftCard == null || !giftCard.Response)
             {
-                viewManager.ShowErrorPopup(name + "\n" + (gc?.Error ?? "No data"));
+                viewManager.ShowErrorPopup(name + "\n" + (giftCard?.Error ?? "No data"));
                 operationService.DeletePaymentItem(paymentItem, operationService.GetOrderById(order.Id), operationService.GetCredentials());
                 throw new PaymentActionCancelledException();
             }
             // A zero or negative balance rejects the card.
-            if (gc.CashBalance <= 0)
+            if (giftCard.CashBalance <= 0)
             {
                 viewManager.ShowErrorPopup(name + "\n" + string.Format(Language.OnPaymentAdded_CardBalanseIsNull, dataFromWithdrawal.CardNumber));
                 operationService.DeletePaymentItem(paymentItem, operationService.GetOrderById(order.Id), operationService.GetCredentials());
                 throw new PaymentActionCancelledException();
             }
 
-            gc.CashBalance = gc.CashBalance.ToDecimalN();
+            giftCard.CashBalance = giftCard.CashBalance.ToDecimalN();
             // Stores the rounded balance for this card in the order.
-            PluginHelpers.TallavanStorage.AddGiftCardBalance(order.Id, dataFromWithdrawal.CardNumber, gc.CashBalance);
+            PluginHelpers.TallavanStorage.AddGiftCardBalance(order.Id, dataFromWithdrawal.CardNumber, giftCard.CashBalance);
 
             if (Properties.Settings.Default.ShowGiftCardBalanceToCashier)
             {
-                viewManager.ShowClosePopup(PluginHelpers.FrontName, string.Format(Language.OnPaymentAdded_CardBalance, dataFromWithdrawal.CardNumber, gc.CashBalance));
+                viewManager.ShowClosePopup(PluginHelpers.FrontName, string.Format(Language.OnPaymentAdded_CardBalance, dataFromWithdrawal.CardNumber, giftCard.CashBalance));
             }
 
             // Adds up the order's other payments, other gift cards included, then caps the item at
             // the remaining amount or the card balance, whichever is smaller. Example: order 100,
             // other payments 30, balance 50 gives 50; with balance 90 it gives 70.
-            var resultFromGiftCards =
+            var otherPaymentsSum =
                 order.Payments?.Where(p => p.Id != paymentItem.Id)?.Sum(x => x.Sum) ?? 0;
-            var temp = Math.Min(order.ResultSum - resultFromGiftCards, gc.CashBalance);
-            operationService.ChangePaymentItemSum(temp, 0, temp, paymentItem,
+            var itemSum = Math.Min(order.ResultSum - otherPaymentsSum, giftCard.CashBalance);
+            operationService.ChangePaymentItemSum(itemSum, 0, itemSum, paymentItem,
                 operationService.GetOrderById(order.Id), operationService.GetCredentials());
         }
 

@@ -77,7 +77,7 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
         private decimal ShowPaymentWindow(ApiLoyaltyGetCustomerDetailsResponse clientDetail, IOrder order, IViewManager viewManager)
         {
             OrderEditScreenWindow wpfWindow = null;
-            var chekThread = new Task(() =>
+            var windowTask = new Task(() =>
             {
                 Application.Current.Dispatcher.Invoke(() =>
                 {
@@ -95,8 +95,8 @@ namespace Resto.Front.Api.DalneNix.PaymentProcessors
                     }
                 });
             });
-            chekThread.Start();
-            chekThread.Wait();
+            windowTask.Start();
+            windowTask.Wait();
 
             return wpfWindow?.WindowStateLocal == EnumWindowState.Payment ? wpfWindow.Amount : 0;
         }
