@@ -48,7 +48,6 @@ namespace Resto.Front.Api.DalneNix
                 vm.ShowErrorPopup(Language.AddOrDeleteVoucherInOrder_NoGoodsInOrder);
                 return;
             }
-            var ts = new CancellationTokenSource();
             FreeVoucherWindow wpfWindow = null;
             PluginContext.Log.Debug("OrderEditScreenWindow external screen started.");
             // The task only hands the dialog to the WPF dispatcher. ShowDialog therefore runs on
@@ -64,7 +63,6 @@ namespace Resto.Front.Api.DalneNix
                             Calling = isPayment ? EnumScreenType.FromPayments : EnumScreenType.FromOrderEditScreen
                         };
                         wpfWindow.ShowDialog();
-                        ts.Cancel();
                     }
                     catch (Exception ex)
                     {
@@ -199,7 +197,6 @@ namespace Resto.Front.Api.DalneNix
                 return null;
             }
 
-            var ts = new CancellationTokenSource();
             OrderEditScreenWindow wpfWindow = null;
             PluginContext.Log.Debug("OrderEditScreenWindow external screen started.");
             // The same dispatcher pattern as the voucher window. The member window must have
@@ -218,7 +215,6 @@ namespace Resto.Front.Api.DalneNix
                             Calling = isPayment ? EnumScreenType.FromPayments : EnumScreenType.FromOrderEditScreen
                         };
                         wpfWindow.ShowDialog();
-                        ts.Cancel();
                     }
                     catch (Exception ex)
                     {

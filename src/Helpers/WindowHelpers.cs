@@ -113,7 +113,7 @@ namespace Resto.Front.Api.DalneNix.Helpers
                 Source = icon,
                 Width = 100
             };
-            var buttonStackPanel = new Grid
+            var buttonGrid = new Grid
             {
                 Margin = new Thickness(0, 0, 0, 0),
                 HorizontalAlignment = HorizontalAlignment.Stretch,
@@ -121,8 +121,8 @@ namespace Resto.Front.Api.DalneNix.Helpers
                 Background = Brushes.Bisque
             };
             // The fixed 120 px column leaves a 10 px margin on each side of the 100 px image.
-            buttonStackPanel.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(120) });
-            buttonStackPanel.ColumnDefinitions.Add(new ColumnDefinition());
+            buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(120) });
+            buttonGrid.ColumnDefinitions.Add(new ColumnDefinition());
 
             var additionalInfo = new Grid();
             additionalInfo.RowDefinitions.Add(new RowDefinition());
@@ -198,12 +198,12 @@ namespace Resto.Front.Api.DalneNix.Helpers
             Grid.SetColumn(expiryStackPanel, 1);
             Grid.SetRow(expiryStackPanel, 1);
 
-            buttonStackPanel.Children.Add(image);
+            buttonGrid.Children.Add(image);
             Grid.SetColumn(image, 0);
-            buttonStackPanel.Children.Add(additionalInfo);
+            buttonGrid.Children.Add(additionalInfo);
             Grid.SetColumn(additionalInfo, 1);
 
-            button.Content = buttonStackPanel;
+            button.Content = buttonGrid;
             return button;
         }
 
