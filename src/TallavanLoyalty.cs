@@ -488,8 +488,8 @@ namespace Resto.Front.Api.DalneNix
         /// Перед отправкой продукта - проверится его наличие в меню текущего терминала.
         /// </summary>
         /// <param name="products">Список продуктов</param>
-        /// <param name="tallavanGroups">Группа продуктов Tallavan</param>
-        private void SendProductsToTallavan(IReadOnlyList<IProduct> products, ListProductGroup tallavanGroups)
+        /// <param name="tallavanGroup">Группа продуктов Tallavan</param>
+        private void SendProductsToTallavan(IReadOnlyList<IProduct> products, ListProductGroup tallavanGroup)
         {
             var productForSend = new ApiProductPostRequest();
             var terminalsGroup = PluginContext.Operations.GetHostTerminalsGroup();
@@ -500,25 +500,25 @@ namespace Resto.Front.Api.DalneNix
                 // A product is sent only if at least one of its menu sections belongs to this
                 // terminal's terminals group. Products that appear only in other groups' menus are
                 // skipped.
-                bool next = false;
+                bool inTerminalsGroup = false;
                 foreach (var iikoProductSection in iikoProductSections)
                 {
                     if (iikoProductSection.TerminalsGroup.Id != terminalsGroup.Id)
                     {
                         continue;
                     }
-                    next = true;
+                    inTerminalsGroup = true;
                     break;
                 }
-                if (next == false)
+                if (inTerminalsGroup == false)
                 {
                     continue;
                 }
                 productForSend.ProductsList.Add(new ProductsList
                 {
                     Description = iikoProduct.Name,
-                    GroupId = tallavanGroups.GroupId,
-                    GroupName = tallavanGroups.GroupName,
+                    GroupId = tallavanGroup.GroupId,
+                    GroupName = tallavanGroup.GroupName,
                     Price = iikoProduct.Price,
                     ProductCode = iikoProduct.Number
                 });
